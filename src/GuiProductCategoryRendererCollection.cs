@@ -1,0 +1,6 @@
+/// <summary>
+/// Collection variant; all behaviour comes from the base class.
+/// </summary>
+public sealed class GuiProductCategoryRendererCollection : GuiProductCategoryRendererBase
+{
+}

@@ -1,0 +1,5 @@
+public sealed class GuiProductItemShop : GuiProductItemBase
+{
+	protected override void BaseOnEnable() 	{}
+	protected override void BaseOnDisable()	{}
+}
