@@ -37,6 +37,12 @@ public class ChooseModel : MonoBehaviour
 
         Models = TelrotroUtils.GetAvailableModels(transform.root);
     }
+
+    void OnGUI()
+    {
+        InitGUI();
+        ShowModelMenu();
+    }
     #endregion
 
     #region Public

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Diagnostics;
+using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Our quick-n-dirty GPU benchmarking to get detailed performance info, can be triggered by the detection routine if CPU indicators are ok.

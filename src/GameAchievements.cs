@@ -184,7 +184,7 @@ public class GameAchievements : ScriptableObject
 
     public void SaveLocalAchievements()
     {
-        string serStr = LitJson.JsonMapper.ToJson(m_Achievements, false);
+        string serStr = LitJson.JsonMapper.ToJson(m_Achievements);
         GameSave.SaveAchievementsMeta(SAVE_ACHIEVEMENTS_KEY, serStr);
     }
 

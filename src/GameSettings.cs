@@ -2,6 +2,8 @@ using System.Collections;
 using System;
 using UnityEngine;
 using CloudAction;
+using Settings = CloudAction.Settings;
+using Common = CloudAction.Common;
 using LitJson;
 
 /// <summary>
@@ -248,6 +250,7 @@ public class GameSettings
         GlobalSettings loaded_user = GlobalSettings.Load(USER_FILE);
         // When no country was stored, INVALID_COUNTRY_CODE is used.
         m_CountryCode = loaded_user.GetString(COUNTRY, INVALID_COUNTRY_CODE);
+        Coroutines.Start(SyncFromCloud(load_generic, loaded_gameplay, loaded_shop, loaded_social, loaded_user));
     }
 
     // synchronize cloud settings and request user region code

@@ -194,7 +194,7 @@ public class Group : GroupBase
         return value;
     }
 
-    public override void Destroy( bool destroyParts )
+    public override void Destroy( bool destroyParts = false )
     {
         if( destroyParts )
             for( int i = 0; i < parts.Count; i++ )
@@ -286,12 +286,12 @@ public class Group : GroupBase
     public void SetLayer( int layer )
     {
         for( int i = 0; i < parts.Count; i++ )
-            parts[i].SetLayer( layer );        
+            parts[i].SetLayer( layer, true );        
     }
     
     public void SetOriginalLayer()
     {        
         for( int i = 0; i < parts.Count; i++ )
-            parts[i].SetOriginalLayer();
+            parts[i].SetOriginalLayer(true);
     }
 }

@@ -18,7 +18,8 @@ public sealed class GuiBehaviourAnimation : GuiAnimation
 		SlideRight,
 		Rotate,
 		Scale,
-		FadeOut
+		FadeOut,
+		ColorA
 	}
 	
 	/// <summary>

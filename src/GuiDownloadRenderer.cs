@@ -261,7 +261,7 @@ public class GuiDownloadRenderer : GuiListItemRenderer
                     return true;
                 }
             };
-            GuiFrontendTelrotro.DisplayProductDetailPopup(m_Data.ProductInfo, pf);
+            GuiFrontendTelrotro.DisplayProductDetailPopup(m_Data.ProductInfo, pf, false);
         }
     }
 

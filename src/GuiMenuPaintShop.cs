@@ -1,4 +1,3 @@
-using UnityEngine.SocialPlatforms;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Photo editor menu: a state machine (Browse, Manage, Detail, Effects, Borders, Fullscreen) that

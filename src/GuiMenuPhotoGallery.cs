@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 
 /// <summary>
 /// Photo gallery menu: reloads its items whenever it is shown or the photo editor closes, and Back

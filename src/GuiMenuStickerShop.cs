@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using Model;
+using static Model;
 using UnityEngine;
 
 public sealed class GuiMenuStickerShop : GuiMenu

@@ -149,12 +149,12 @@ public class GuiMenuWorkbench : GuiMenuCommon
                 {
                     while (tutorial.progress < Tutorial.E_Progress.PaintShop)
                     {
-                        tutorial.Advance(skipSpeech: true, skipSFXVO: true);
+                        tutorial.Advance(true, true);
                     }
 
                     if (tutorial.progress < Tutorial.E_Progress.RecenterPaintShop)
                     {
-                        tutorial.Advance(skipSpeech: true, skipSFXVO: true, waitUntilSpeechAndSFXFinished: true);
+                        tutorial.Advance(true, false);
                     }
                 }
                 else
@@ -165,7 +165,7 @@ public class GuiMenuWorkbench : GuiMenuCommon
 
             if (showInventory)
             {
-                model.AssembleAll();
+                model.AssembleAll(false);
                 m_Inventory.DestroyButtons();
             }
         };
@@ -177,7 +177,7 @@ public class GuiMenuWorkbench : GuiMenuCommon
                 return;
             }
 
-            model.AssembleAll(assembleCurrentPageOnly: true);
+            model.AssembleAll(true);
         };
 
         // Inactive children are included in the search, so the inventory is found even while

@@ -688,7 +688,7 @@ public sealed class GuiStickerGizmo : GuiControl
 		float size = Mathf.Clamp(num2, 0.025f, 2f);
 		// The floating thumbnail is shown only while the sticker is off the model.
 		m_ThumbImage.IsVisible = !DoesIntersectModel();
-		StickerUtility.AlignProjector(m_Projector, worldCamera, bounds, v, num, size, flag, resolveIntersectionData: true, resetIntersectionData);
+		StickerUtility.AlignProjector(m_Projector, worldCamera, bounds, v, num, size, flag, true, resetIntersectionData);
 		Transform transform = m_Projector.transform;
 		float z = transform.localPosition.z;
 		Workbench.Modify(transform.position, transform.rotation, m_Projector.orthographicSize, z, desire.OrbitCamera.ECameraAllign, m_Paint, m_ButtonPassThrough.Value, m_ButtonTwins.Value, m_ButtonMirror.Value);

@@ -83,7 +83,7 @@ public class GuiViewLoadingScreen : GuiView
 		m_TextHint.TextID = m_TextId;
 	}
 	
-	public static void SetLoadingTarget(string sceneToLoad, bool isFirstShow)
+	public static void SetLoadingTarget(string sceneToLoad, bool isFirstShow = false)
 	{
 		// Scene names are compared in lower case; any name other than "hub" or "dlc" leaves the
 		// previous target and hint unchanged.
@@ -98,7 +98,7 @@ public class GuiViewLoadingScreen : GuiView
 		}
 	}
 	
-	public static void SetLoadingTarget(E_LoadingTarget target, bool isFirstShow)
+	public static void SetLoadingTarget(E_LoadingTarget target, bool isFirstShow = false)
 	{
 		// We don't want to show the tutorial menu as first game until the HUB was shown (since it is still the margin for the game)
 		bool skipSettingTarget = isFirstShow == false && target == E_LoadingTarget.Game && m_LoadingTarget == E_LoadingTarget.Tutorial;

@@ -86,7 +86,7 @@ public class GuiViewSettingsControls : GuiViewScreen
 		// Replaces any existing entries before the selection index is set, so the index refers to
 		// this list.
 		m_ChangeLanguage.FillWithGameLanguages(99);
-		m_ChangeLanguage.Selection = TextDatabaseUtility.GetIndexOfLanguage(Options.Instance.SelectedLanguage);
+		m_ChangeLanguage.Selection = TextDatabaseUtility.GetIndexOfLanguage(Options.Instance.SelectedLanguage, true);
 
 		m_WhiteGhosts.Value = Options.Instance.ShowWhiteGhosts;
 		m_RedGhosts.Value = Options.Instance.ShowRedGhosts;

@@ -508,6 +508,7 @@ public sealed class Hub : TelrotroBase
         }
         m_PluginsInitialized = true;
 
+        CloudTelrotro.Init();
         GameSettings.Load();
 
         PushNotificationsMgr.RegisterForPushNotifications();
@@ -834,7 +835,7 @@ public sealed class Hub : TelrotroBase
     {
         // A tap that moved more than 5 DPI-scaled units since the press counts as a drag and not
         // as a tap on the box.
-        if ( Vector3.Distance( m_TouchPos, Input.mousePosition ) > 5.0f.ToDpi() )
+        if ( Vector3.Distance( m_TouchPos, Input.mousePosition ) > GameGui.ToDpi(5.0f) )
         {
             return true;
         }

@@ -163,7 +163,7 @@ public class InputConfig {
 			this.ConvertToDictionary(inputConfig);
 			// This produces a JSON object keyed by action name. If an enum member is renamed, its
 			// saved entry is ignored and that action falls back to its default.
-			var saveText = JsonMapper.ToJson(this.m_Config, false);
+			var saveText = JsonMapper.ToJson(this.m_Config);
 			m_Settings.SetString(SaveName(gpadName), saveText);
 			m_Settings.Save();
 		}

@@ -27,6 +27,19 @@ public class InputDriverGamepad : IInputDriver
 
 	#region IInputDriver
 
+	void IInputDriver.Initialize(InputManager manager)
+	{
+		m_Owner = manager;
+		m_Buttons = new KeyEvent[22];
+		m_Buttons[0].Code = E_KeyCode.MenuOk;
+		m_Buttons[1].Code = E_KeyCode.MenuCancel;
+		for (int i = 0; i < 20; i++) m_Buttons[i + 2].Code = E_KeyCode.JoystickButton0 + i;
+		m_Axis = new AxisEvent[(int)E_Axis.MouseWheelUp];
+		for (int i = 0; i < m_Axis.Length; i++) m_Axis[i] = new AxisEvent((E_Axis)i);
+		m_GpadInputs.Add(new GpadInputUnity());
+		foreach (IGpadInput ii in m_GpadInputs) ii.Initialize();
+	}
+
 	void IInputDriver.Deinitialize(InputManager manager)
 	{
 		// Flushes before nulling the arrays, so held buttons still send a release event.

@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Text;
+using Debug = UnityEngine.Debug;
 
 public static class Log {
 

@@ -256,7 +256,7 @@ public class Manual : MonoBehaviour
   /// </summary>
   /// <param name="inShow">True if the book should be shown</param>
   /// <param name="showOnlyWithContent">True if the book should be shown only if it has any content like Manual Content or Photo Content</param>
-  public void Show(bool inShow, bool showOnlyWithContent)
+  public void Show(bool inShow, bool showOnlyWithContent = false)
   {
     if (inShow && showOnlyWithContent)
     {

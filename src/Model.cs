@@ -1309,7 +1309,7 @@ public class Model : ProductBase
 	public void Save_Json(int slot = -1)
 	{
 		Save_Model model = new Save_Model(this);
-		string modelJson = JsonMapper.ToJson(model, false);
+		string modelJson = JsonMapper.ToJson(model);
 
 		GameSave.SaveModel(saveName, slot, modelJson, BuildNum);
 	}
@@ -1541,7 +1541,7 @@ public class Model : ProductBase
 				}
 			}
 			Game.Instance.AssemblyManual.book.ExpertMode = saveModel.m_ManualExpertMode;
-			Game.Instance.AssemblyManual.SetManualChapter(saveModel.m_ManualChapter);
+			Game.Instance.AssemblyManual.SetManualChapter(saveModel.m_ManualChapter, false);
 		}
 		CurrentBackgroundTextureName = saveModel.m_Background;
 		WasBuiltEver			= saveModel.m_WasBuiltEver;

@@ -13,4 +13,9 @@ public static class ObjectExtension
     {
         return object.Equals(@this, other);
     }
+
+    public static T FastAs<T>(this Object @this) where T : class
+    {
+        return @this as T;
+    }
 }

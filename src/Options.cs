@@ -22,6 +22,9 @@ public class Options : MonoBehaviour
 
     public AmazonPartnerSettings.NationalVersion AmazonVersion = AmazonPartnerSettings.NationalVersion._Last;
 
+    // The saved language Unknown stands for the device's language.
+    public enum E_Language { AsDevice = GameLanguage.Unknown }
+
     public GameLanguage SelectedLanguage;
 
     public OptionsChangedDelegate OptionsChanged;

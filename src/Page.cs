@@ -52,7 +52,7 @@ public class Page : PageBase
 
       // Vertices on the folded side of the bisector are slid horizontally onto it, which flattens
       // the turned-over part along the fold.
-      if (EPageCut.CUT_2_5D_RIGHT == m_EPageCut)
+      if (E_PageCut.E_PC_Right == m_EPageCut)
       {
         if (0 < vertexSide)
         {

@@ -64,7 +64,7 @@ public sealed class PhotoMeta
 		// Sorts newest first; y is compared before x, which relies on the sortable DateTime
 		// format.
 		m_Items.Sort( ( x, y ) => string.CompareOrdinal( y.DateTime, x.DateTime ) );
-		string meta = LitJson.JsonMapper.ToJson( m_Items, false );
+		string meta = LitJson.JsonMapper.ToJson( m_Items );
 		GameSave.SavePhotoMeta( m_ModelName, meta );
 	}
 	

@@ -115,6 +115,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
         cameraInputController = new CameraInputController();
         photoStudioInputController = new PhotoStudioInputController();
 
+        guiInputController.Initialize();
         photoStudioInputController.Initialize();
         manualInputController.Initialize();
         partInputController.Initialize();
@@ -140,6 +141,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
 
     private void OnDestroy()
     {
+        guiInputController.Deinitialize();
         manualInputController.Deinitialize();
         partInputController.Deinitialize();
         cameraInputController.Deinitialize();

@@ -93,7 +93,7 @@ public class ProductIndex : MonoBehaviour
 			productInfos[i].BoxArt = null;
 		}
 		
-		string json = JsonMapper.ToJson(productInfos, false);
+		string json = JsonMapper.ToJson(productInfos);
 
 		// Restores each texture to the same object it was taken from, so list order does not
 		// matter.
@@ -132,7 +132,9 @@ public sealed class ProductIndexVersion
 	
 	public string ToJson(bool pretty_print = false)
 	{
-		string json = LitJson.JsonMapper.ToJson(this, pretty_print);		
+		var writer = new LitJson.JsonWriter { PrettyPrint = pretty_print };
+		LitJson.JsonMapper.ToJson(this, writer);
+		string json = writer.ToString();
 		return json;
 	}
 

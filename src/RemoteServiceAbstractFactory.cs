@@ -5,8 +5,8 @@ public static class RemoteServiceAbstractfactory
     #region Setters
     public static IRemoteService GetService()
     {
-        // Always returns null; callers get no service.
-        return null;
+        // The local service is the one in use.
+        return new LocalService();
     }
     #endregion
 }

@@ -164,9 +164,9 @@ public abstract class StoreToCloud
             var data = JsonMapper.ToObject(json);
             // Each part is re-serialised and parsed into a typed dictionary; a snapshot missing
             // any of the four parts throws here.
-            floatPrefs = JsonMapper.ToObject<Dictionary<string, float>>(data[FLOAT_PREFS_INDEX].ToJson(false, false));
-            intPrefs = JsonMapper.ToObject<Dictionary<string, int>>(data[INT_PREFS_INDEX].ToJson(false, false));
-            stringPrefs = JsonMapper.ToObject<Dictionary<string, string>>(data[STRING_PREFS_INDEX].ToJson(false, false));
+            floatPrefs = JsonMapper.ToObject<Dictionary<string, float>>(data[FLOAT_PREFS_INDEX].ToJson());
+            intPrefs = JsonMapper.ToObject<Dictionary<string, int>>(data[INT_PREFS_INDEX].ToJson());
+            stringPrefs = JsonMapper.ToObject<Dictionary<string, string>>(data[STRING_PREFS_INDEX].ToJson());
         }
     }
  #endregion

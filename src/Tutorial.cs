@@ -17,29 +17,58 @@ public sealed class Tutorial : SingletonMonoBehaviourPersistent<Tutorial>
         /// by name, so a renamed step loads as Start.
         /// </summary>
         Start = 0,
+        // The names that only other screens compare with stand for the step they are met at; being
+        // no steps of their own, they add none that nothing would advance.
+        BoxClosed = Start,
         OpenBox,
         StartAssembly,
         OpenManual,
+        AssemblyManual = OpenManual,
+        MoveBag = OpenManual,
         DragPart,
         Orbit,
+        FirstPartInserted = Orbit,
         Zoom,
         Pan,
         ResetZoom,
         SlideInventory,
+        AttachPartInScrewDriverMode = SlideInventory,
         ConnectFirstPart,
         TurnThePage,
         AssembleWholeModel,
         PaintShop,
+        RecenterWorkbench = PaintShop,
+        ModelAssemblyExpert = PaintShop,
         PaintFirstPart,
+        RecenterPaintShop = PaintFirstPart,
         AfterPainted,
+        WaitStartPainting = AfterPainted,
         StickerShop,
         DragSticker,
         ApplySticker,
         AfterStickered,
         PhotoStudio,
+        AfterColored = PhotoStudio,
         InPhotoStudio,
         MainMenu,
+        WaitForTakePhoto = MainMenu,
+        CollectibleItemTab = MainMenu,
         End
+    }
+
+    // The step from which a screen may be closed: the one whose hint points the way out of it.
+    public static class Point
+    {
+        public const E_Progress ArrowWorkbench = E_Progress.PaintShop;
+        public const E_Progress ArrowPaint = E_Progress.AfterPainted;
+        public const E_Progress ArrowStickerShop = E_Progress.AfterStickered;
+        public const E_Progress ArrowPhotoStudio = E_Progress.InPhotoStudio;
+    }
+
+    public static class Progress
+    {
+        // The box stands open and its Start button is the next thing to tap.
+        public const E_Progress OpenedBoxH = E_Progress.StartAssembly;
     }
 
     public delegate void ShowTutorialDelegate(bool show, TutorialHint.E_ShowType showType);

@@ -24,7 +24,12 @@ public sealed class TutorialHint : MonoBehaviour
 	{
 		Immediately,
 		GreenFade,
-		NormalFade
+		NormalFade,
+		// How Tutorial hides a step's hint: at once when the step is skipped over, with the green
+		// celebration when it is done, faded when it is not.
+		Progress = Immediately,
+		Success = GreenFade,
+		Failure = NormalFade,
 	}
 
 	[SerializeField]

@@ -26,7 +26,7 @@ public class UiFrontendVR : MonoBehaviour
 	
 	
 
-	void Destroy()
+	void OnDestroy()
 	{
 		if (Game.Instance != null)
 		{

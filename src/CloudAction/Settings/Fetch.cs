@@ -71,7 +71,7 @@ namespace CloudAction.Settings
             // (default on a fresh instance).
             if (Version != CachedVersion)
                 Settings = ResultData.HasValue("Settings") ?
-                    (T)LitJson.JsonMapper.ApplyOnObject(new T(), ResultData["Settings"]) : default(T);
+                    LitJson.JsonMapper.ToObject<T>(ResultData["Settings"].ToJson()) : default(T);
         }
     }
 }

@@ -1,0 +1,5 @@
+// The device grades as numbers, matching DeviceInfo.Performance.
+public enum DevicePerformanceGrade
+{
+	Low = (int)DeviceInfo.Performance.Low
+}

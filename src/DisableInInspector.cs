@@ -1,0 +1,7 @@
+using System;
+
+// Inspector hint: the field is shown read-only.
+[AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+public sealed class DisableInInspector : Attribute
+{
+}

@@ -1,0 +1,6 @@
+public enum E_CameraMode
+{
+	Orbit,
+	BoxView,
+	Hub,
+}

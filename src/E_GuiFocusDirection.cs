@@ -1,0 +1,7 @@
+public enum E_GuiFocusDirection
+{
+	Up,
+	Down,
+	Left,
+	Right,
+}

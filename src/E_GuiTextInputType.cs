@@ -1,0 +1,9 @@
+public enum E_GuiTextInputType
+{
+	Normal,
+	AlphaNumeric,
+	Numeric,
+	Password,
+	Email,
+	Username,
+}

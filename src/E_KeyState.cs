@@ -1,0 +1,6 @@
+public enum E_KeyState
+{
+	Released,
+	Pressed,
+	Repeating,
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace Encrypted
+{
+	public delegate UInt32 GetCipherFunc();
+}

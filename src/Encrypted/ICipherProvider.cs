@@ -1,0 +1,9 @@
+using System;
+
+namespace Encrypted
+{
+	public interface ICipherProvider
+	{
+		UInt32 GetCipher();
+	}
+}

@@ -1,0 +1,4 @@
+// A widget that holds other widgets.
+public class GuiGroup : GuiBehaviour
+{
+}

@@ -1,0 +1,6 @@
+public enum GuiOrientation
+{
+	Any,
+	Horizontal,
+	Vertical,
+}

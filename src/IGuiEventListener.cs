@@ -1,0 +1,5 @@
+// Receives the current GuiEvent.
+public interface IGuiEventListener
+{
+	void HandleEvent();
+}

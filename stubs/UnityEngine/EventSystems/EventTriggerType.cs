@@ -1,0 +1,12 @@
+// Part of the Unity engine stand-in: the pointer events an EventTrigger entry answers.
+namespace UnityEngine.EventSystems
+{
+	public enum EventTriggerType
+	{
+		PointerEnter = 0,
+		PointerExit = 1,
+		PointerDown = 2,
+		PointerUp = 3,
+		PointerClick = 4
+	}
+}

@@ -1,0 +1,63 @@
+// Unity engine stand-in: UnityEngine.GL (immediate-mode drawing is not rebuilt; Clear clears the active render texture).
+namespace UnityEngine
+{
+	public static class GL
+	{
+		public const int LINES = 1;
+		public const int QUADS = 7;
+
+		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor)
+		{
+			if (clearColor && RenderTexture.active != null)
+				RenderTexture.active.Fill(backgroundColor);
+		}
+
+		public static void Begin(int mode)
+		{
+		}
+
+		public static void End()
+		{
+		}
+
+		public static void Vertex(Vector3 v)
+		{
+		}
+
+		public static void Vertex3(float x, float y, float z)
+		{
+		}
+
+		public static void TexCoord2(float x, float y)
+		{
+		}
+
+		public static void Color(Color c)
+		{
+		}
+
+		public static void Viewport(Rect pixelRect)
+		{
+		}
+
+		public static void PushMatrix()
+		{
+		}
+
+		public static void PopMatrix()
+		{
+		}
+
+		public static void LoadOrtho()
+		{
+		}
+
+		public static void LoadIdentity()
+		{
+		}
+
+		public static void InvalidateState()
+		{
+		}
+	}
+}
