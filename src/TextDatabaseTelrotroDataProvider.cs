@@ -37,11 +37,11 @@ public sealed class TextDatabaseTelrotroDataProvider : TextDatabaseCloudDataProv
     }
 
     /// <summary>
-    /// Always returns null, so no cloud fetch is ever started through this provider.
+    /// Downloads the texts of the language from the cloud.
     /// </summary>
     protected override Coroutine FetchRecords(string id, long crc, Action<TextDatabase.Record[], long> callback)
     {
-        return null;
+        return Coroutines.Start(FetchRecordsCoroutine(id, crc, callback));
     }
 
     #region Public Functions

@@ -21,6 +21,10 @@ static class Unity
 	public static string Start()
 	{
 		string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		// The settings that ship with the game, as the player installs them on a first start.
+		Directory.CreateDirectory(Path.Combine(data, "Settings"));
+		foreach (string file in Directory.GetFiles(Path.Combine(Root, "Assets", "Settings")))
+			File.Copy(file, Path.Combine(data, "Settings", Path.GetFileName(file)));
 		Engine.Start(Root, data);
 		return data;
 	}

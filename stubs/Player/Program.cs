@@ -24,7 +24,9 @@ namespace UnityPlayer
 			}
 			using (Server.GameServer.Start())
 			{
-				Engine.Start(FindProjectRoot(), data);
+				string root = FindProjectRoot();
+				InstallSettings(root, data);
+				Engine.Start(root, data);
 				Engine.LoadScene("hub");
 				Engine.Frame();
 				TextReader input = script != null ? new StreamReader(script) : Console.In;
@@ -48,6 +50,19 @@ namespace UnityPlayer
 					if (Directory.Exists(Path.Combine(dir.FullName, "Assets", "Scenes")))
 						return dir.FullName;
 			throw new DirectoryNotFoundException("no Assets/Scenes above " + Directory.GetCurrentDirectory());
+		}
+
+		// A first start finds the settings that ship with the game (Assets/Settings: the download host and the
+		// cloud service in use) where the game keeps its settings.
+		static void InstallSettings(string root, string data)
+		{
+			string settings = Path.Combine(data, "Settings");
+			Directory.CreateDirectory(settings);
+			foreach (string file in Directory.GetFiles(Path.Combine(root, "Assets", "Settings")))
+			{
+				string target = Path.Combine(settings, Path.GetFileName(file));
+				if (!File.Exists(target)) File.Copy(file, target);
+			}
 		}
 
 		static bool Run(string line)
