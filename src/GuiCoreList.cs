@@ -19,6 +19,7 @@ public class GuiCoreList : GuiControl
 	[NonSerialized] private int m_ItemsCount;
 	[NonSerialized] private int m_Selection = -1;
 	[NonSerialized] private int m_PressedIndex = -1;
+	[NonSerialized] private bool m_InvalidateWhenVisible;
 
 	// (list, previous selection, new selection)
 	public Action<GuiWidget, int, int> ItemChanged;
@@ -32,7 +33,16 @@ public class GuiCoreList : GuiControl
 		set
 		{
 			m_DataProvider = value;
-			Invalidate();
+			// A hidden list (a view being initialized) rebuilds when it is shown: providers may
+			// set up their items after handing themselves over.
+			if (gameObject.activeInHierarchy)
+			{
+				Invalidate();
+			}
+			else
+			{
+				m_InvalidateWhenVisible = true;
+			}
 		}
 	}
 
@@ -95,6 +105,7 @@ public class GuiCoreList : GuiControl
 	// Rebuilds the renderers from the data provider.
 	public void Invalidate()
 	{
+		m_InvalidateWhenVisible = false;
 		GuiBehaviour template = ItemRenderer;
 		int count = (m_DataProvider != null && template != null) ? m_DataProvider.ItemsCount : 0;
 		while (m_Renderers.Count < count)
@@ -137,6 +148,15 @@ public class GuiCoreList : GuiControl
 		if (ItemRenderer != null)
 		{
 			ItemRenderer.IsVisible = false;
+		}
+	}
+
+	protected override void OnVisible()
+	{
+		base.OnVisible();
+		if (m_InvalidateWhenVisible)
+		{
+			Invalidate();
 		}
 	}
 

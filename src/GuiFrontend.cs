@@ -365,50 +365,60 @@ public class GuiFrontend : MonoBehaviour
 			return;
 		}
 		m_ProcessingStates = true;
-
-		for (int pass = 0; m_StatesDirty && pass < MAX_STATE_PASSES; ++pass)
+		// A view's callback that throws must not stop the states for good: the rest follows next time.
+		try
 		{
-			m_StatesDirty = false;
+			for (int pass = 0; m_StatesDirty && pass < MAX_STATE_PASSES; ++pass)
+			{
+				m_StatesDirty = false;
 
-			if (m_ActiveView != null && m_ActiveView != TopView)
-			{
-				GuiView previous = m_ActiveView;
-				m_ActiveView = null;
-				previous.Deactivate_Internal();
-			}
-
-			List<GuiView> stack = new List<GuiView>(m_Stack);
-			bool[] visible = new bool[stack.Count];
-			bool covered = false;
-			for (int i = stack.Count - 1; i >= 0; --i)
-			{
-				visible[i] = !covered || !OnAllowHideView(stack[i]);
-				covered |= stack[i].StackModifier == E_GuiStackModifier.HideUnderlayingViews;
-			}
-			for (int i = stack.Count - 1; i >= 0; --i)
-			{
-				if (!visible[i] && stack[i].IsVisible && m_Stack.Contains(stack[i]))
+				if (m_ActiveView != null && m_ActiveView != TopView)
 				{
-					stack[i].Hide_Internal();
+					GuiView previous = m_ActiveView;
+					m_ActiveView = null;
+					previous.Deactivate_Internal();
 				}
-			}
-			for (int i = 0; i < stack.Count; ++i)
-			{
-				if (visible[i] && !stack[i].IsVisible && m_Stack.Contains(stack[i]))
-				{
-					stack[i].Show_Internal();
-				}
-			}
 
-			GuiView top = TopView;
-			if (top != null && top != m_ActiveView && top.IsVisible)
-			{
-				m_ActiveView = top;
-				top.Activate_Internal();
+				List<GuiView> stack = new List<GuiView>(m_Stack);
+				bool[] visible = new bool[stack.Count];
+				bool covered = false;
+				for (int i = stack.Count - 1; i >= 0; --i)
+				{
+					visible[i] = !covered || !OnAllowHideView(stack[i]);
+					covered |= stack[i].StackModifier == E_GuiStackModifier.HideUnderlayingViews;
+				}
+				for (int i = stack.Count - 1; i >= 0; --i)
+				{
+					if (!visible[i] && stack[i].IsVisible && m_Stack.Contains(stack[i]))
+					{
+						stack[i].Hide_Internal();
+					}
+				}
+				for (int i = 0; i < stack.Count; ++i)
+				{
+					if (visible[i] && !stack[i].IsVisible && m_Stack.Contains(stack[i]))
+					{
+						stack[i].Show_Internal();
+					}
+				}
+
+				GuiView top = TopView;
+				if (top != null && top != m_ActiveView && top.IsVisible)
+				{
+					m_ActiveView = top;
+					top.Activate_Internal();
+				}
 			}
 		}
-
-		m_ProcessingStates = false;
+		catch
+		{
+			m_StatesDirty = true;
+			throw;
+		}
+		finally
+		{
+			m_ProcessingStates = false;
+		}
 	}
 
 	#endregion

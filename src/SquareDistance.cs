@@ -11,16 +11,16 @@ public class SquareDistance
 			float delta;
 
 			delta = rect.xMin - point.x;
-			if (delta < 0.0f)
+			if (delta > 0.0f)
 			{
-				// rect.xmin - point.x < 0
-				// rect.xmin < point.x
+				// rect.xmin - point.x > 0
+				// point.x < rect.xmin
 				distance = delta * delta;
 			}
 			else
 			{
-				delta -= rect.width;
-				if (delta > 0.0f)
+				delta += rect.width;
+				if (delta < 0.0f)
 				{
 					// 0 > rect.xmin + rect.width - point.x
 					// point.x > rect.xmin + rect.width
@@ -29,14 +29,14 @@ public class SquareDistance
 			}
 
 			delta = rect.yMin - point.y;
-			if (delta < 0.0f)
+			if (delta > 0.0f)
 			{
 				distance += delta*delta;
 			}
 			else
 			{
-				delta -= rect.height;
-				if (delta > 0.0f)
+				delta += rect.height;
+				if (delta < 0.0f)
 				{
 					distance += delta*delta;
 				}

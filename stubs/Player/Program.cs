@@ -71,7 +71,7 @@ namespace UnityPlayer
 			string rest = line.Substring(w[0].Length).Trim();
 			switch (w[0])
 			{
-				case "tap": Tap(w[1]); break;
+				case "tap": Tap(rest); break;
 				case "drag": Drag(Centre(w[1]), Centre(w[2])); break;
 				case "touch": Touch(TouchPhase.Began, Point(w)); Touch(TouchPhase.Ended, Point(w)); break;
 				case "down": Touch(TouchPhase.Began, Point(w)); break;

@@ -3,12 +3,13 @@
 //   Engine.Start(string projectRoot, string dataDir)  resets everything: destroys all objects silently, clears the
 //       engine's state, Time to 0, persistentDataPath = dataDir, temporaryCachePath = dataDir/Cache, PlayerPrefs
 //       from dataDir, Resources from projectRoot/Assets/Resources, scenes from projectRoot/Assets/Scenes.
-//   Engine.LoadScene(string name)     unloads the scene (DontDestroyOnLoad objects stay), loads
+//   Engine.LoadScene(string name)     unloads the scene (roots last made first; DontDestroyOnLoad objects stay), loads
 //       Assets/Scenes/<name>.txt and wakes it (Awake, OnEnable; Start comes with the next frame).
 //   Engine.Frame()                    one frame of 1/30 s: input, Start, Update, Invoke, coroutines, LateUpdate,
 //       OnGUI, end-of-frame coroutines, Destroy.
 //   Engine.Run(float seconds)         frames for that much game time (it stops early once QuitRequested).
-//   Engine.Quit()                     OnApplicationQuit, PlayerPrefs.Save, then everything destroyed (OnDisable, OnDestroy).
+//   Engine.Quit()                     OnApplicationQuit, PlayerPrefs.Save, then everything destroyed (OnDisable, OnDestroy):
+//       the scene, then the DontDestroyOnLoad objects, each last made first.
 //   Engine.QuitRequested              set by Application.Quit; the host then calls Engine.Quit().
 //   Engine.Focus(bool), Engine.Pause(bool)   OnApplicationFocus / OnApplicationPause to all.
 //   Engine.SetScreen(int width, int height, float dpi)
@@ -63,6 +64,7 @@ namespace UnityEngine {
 			Application.Reset(dataDir);
 			PlayerPrefs.Load(dataDir);
 			Resources.Reset(Path.Combine(ProjectRoot, "Assets", "Resources"));
+			RenderTexture.active = null;
 		}
 
 		public static void LoadScene(string name) {
@@ -71,9 +73,11 @@ namespace UnityEngine {
 				Debug.LogError("Level '" + name + "' couldn't be loaded: no " + file);
 				return;
 			}
-			foreach (GameObject go in s_Objects.ToArray())
-				if (go.transform.m_Parent == null && !go.m_DontDestroyOnLoad)
-					DestroyNow(go);
+			// The roots go last made first, so that objects outlive those that woke after them and use them.
+			GameObject[] objects = s_Objects.ToArray();
+			for (int i = objects.Length - 1; i >= 0; i--)
+				if (objects[i].transform.m_Parent == null && !objects[i].m_DontDestroyOnLoad)
+					DestroyNow(objects[i]);
 			SceneLoader.LoadScene(file);
 			Application.loadedLevelName = name;
 			Time.LevelLoaded();
@@ -117,9 +121,12 @@ namespace UnityEngine {
 			foreach (Component c in Live("OnApplicationQuit"))
 				Send(c, "OnApplicationQuit", null);
 			PlayerPrefs.Save();
-			foreach (GameObject go in s_Objects.ToArray())
-				if (go.transform.m_Parent == null)
-					DestroyNow(go);
+			// The scene goes first, then the DontDestroyOnLoad objects, each last made first.
+			GameObject[] objects = s_Objects.ToArray();
+			foreach (bool persistent in new[] { false, true })
+				for (int i = objects.Length - 1; i >= 0; i--)
+					if (objects[i].transform.m_Parent == null && objects[i].m_DontDestroyOnLoad == persistent)
+						DestroyNow(objects[i]);
 			s_DestroyQueue.Clear();
 		}
 

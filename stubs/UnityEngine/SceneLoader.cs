@@ -4,6 +4,7 @@
 //   Hub : Hub Options Jukebox              object path : its components, by class name
 //     m_CameraTarget = Hub/CameraTarget    serialized field = value (tag = "..." and layer = N set the object's)
 //   !Templates/ItemRenderer : GuiPaintsRenderer     ! = created inactive
+//   Templates/ItemRenderer : GuiTransformInterpolator   a class listed again (here or on the line before) adds one more
 //
 // A line sets a serialized field of the object's components (the listed ones first, then the others and the
 // Transform's m_LocalPosition, m_LocalRotation, m_LocalScale); on the engine's components also a public property.
@@ -107,7 +108,8 @@ namespace UnityEngine {
 			for (Type t = type; t != null && t != typeof(object); t = t.BaseType) {
 				bool engine = t.Assembly == typeof(Object).Assembly;
 				FieldInfo f = t.GetField(name, flags);
-				if (f != null && (engine || IsSerialized(f)))
+				// A game component's engine base classes (Object's m_Name...) offer their properties, not their fields.
+				if (f != null && (engine && type.Assembly == t.Assembly || IsSerialized(f)))
 					return f;
 				PropertyInfo p = engine ? t.GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly) : null;
 				if (p != null && p.GetSetMethod() != null)
@@ -182,6 +184,7 @@ namespace UnityEngine {
 			readonly Dictionary<string, GameObject> m_Objects = new Dictionary<string, GameObject>();
 			readonly List<GameObject> m_Roots = new List<GameObject>();
 			readonly List<Entry> m_Entries = new List<Entry>();
+			readonly HashSet<Component> m_Listed = new HashSet<Component>();
 			int m_Line;
 
 			public Reader(string text) {
@@ -241,10 +244,12 @@ namespace UnityEngine {
 						Error("no component class '" + name + "'");
 						continue;
 					}
-					// One listed after another that requires it is the same component.
-					Component c = entry.go.m_Components.FirstOrDefault(k => k.GetType() == type && !entry.listed.Contains(k))
+					// One listed after another that requires it is the same component; one listed again, on this line
+					// or another line of the object, is one more (GuiTransformInterpolators told apart by m_Name).
+					Component c = entry.go.m_Components.FirstOrDefault(k => k.GetType() == type && !m_Listed.Contains(k))
 						?? entry.go.AddComponent(type);
 					entry.listed.Add(c);
+					m_Listed.Add(c);
 				}
 				return entry;
 			}

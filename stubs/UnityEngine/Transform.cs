@@ -101,10 +101,16 @@ namespace UnityEngine {
 			m_Destroyed = true;
 		}
 
-		// Finds a descendant by a '/' path of child names.
+		// Finds a descendant by a '/' path of child names; ".." steps up to the parent.
 		public Transform Find(string name) {
 			Transform t = this;
 			foreach (string part in name.Split('/')) {
+				if (part == "..") {
+					t = t.m_Parent;
+					if (t == null)
+						return null;
+					continue;
+				}
 				Transform found = null;
 				foreach (Transform child in t.m_Children)
 					if (child.m_GameObject.m_Name == part) {
