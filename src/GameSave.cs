@@ -548,7 +548,8 @@ public static class GameSave
   public static void LoadPhotoMetas(out string[] names, out string[] data)
   {
     string appDir = string.Format("{0}/{1}", Application.persistentDataPath, "Models/");
-    string[] dirs = Directory.GetDirectories(appDir);
+    // The folder is made by the first saved model or photo.
+    string[] dirs = Directory.Exists(appDir) ? Directory.GetDirectories(appDir) : new string[0];
     names = new string[dirs.Length];
     data = new string[dirs.Length];
 

@@ -6,10 +6,12 @@ public sealed class GuiCanvas
 {
 	public delegate void LayoutChangedHandler(ref Rect previous, ref Rect current);
 
-	// Raised when the screen size changes.
+	// Raised at the frontend's first update (from an empty layout), then when the screen size
+	// changes.
 	public LayoutChangedHandler LayoutChanged;
 
 	private Rect m_Layout;
+	private bool m_LaidOut;
 
 	internal GuiCanvas()
 	{
@@ -44,12 +46,13 @@ public sealed class GuiCanvas
 	internal void Update()
 	{
 		Rect current = new Rect(0, 0, Screen.width, Screen.height);
-		if (current == m_Layout)
+		if (m_LaidOut && current == m_Layout)
 		{
 			return;
 		}
 
-		Rect previous = m_Layout;
+		Rect previous = m_LaidOut ? m_Layout : new Rect();
+		m_LaidOut = true;
 		m_Layout = current;
 		if (LayoutChanged != null)
 		{

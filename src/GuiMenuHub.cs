@@ -158,8 +158,6 @@ public class GuiMenuHub : GuiMenu
 
         UpdateNewsBadges();
 
-        // The shop button is hidden on activation and shown again in OnVisible.
-        m_ShopButton.IsVisible = false;
         m_ImageShopHint.IsVisible = true;
 
         m_ButtonBestOfPage.IsVisible = true;

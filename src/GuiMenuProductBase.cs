@@ -561,9 +561,9 @@ public abstract class GuiMenuProductBase : GuiMenu, IGuiListDataProvider
 
     private void OnItemChanged(GuiWidget widget, int prevValue, int currValue)
     {
-        // Same fallback as UpdateRenderer: an index with no category, including -1 handling by the
-        // caller, means "All".
-        string filterCategory = currValue < m_FilterCategories.Count ? m_FilterCategories[currValue] : "All";
+        // Same fallback as UpdateRenderer: an index with no category, -1 (no selection) included,
+        // means "All".
+        string filterCategory = currValue >= 0 && currValue < m_FilterCategories.Count ? m_FilterCategories[currValue] : "All";
         RepaintPage(filterCategory, ProductIndexLoader.Instance.currentMainCategory);
     }
 

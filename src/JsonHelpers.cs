@@ -11,6 +11,7 @@ public static class JsonHelpers
     public static void Register()
     {
         JsonMapper.RegisterExporter<Rect>(ExportRect);
+        JsonMapper.RegisterExporter<Vector3>(ExportVector3);
         JsonMapper.RegisterExporter<Quaternion>(ExportQuaternion);
 
         // Only these three enums are written as names; any other enum keeps LitJson's default
@@ -31,6 +32,18 @@ public static class JsonHelpers
         writer.Write(rect.width);
         writer.WritePropertyName("height");
         writer.Write(rect.height);
+        writer.WriteObjectEnd();
+    }
+
+    private static void ExportVector3(Vector3 vector, JsonWriter writer)
+    {
+        writer.WriteObjectStart();
+        writer.WritePropertyName("x");
+        writer.Write(vector.x);
+        writer.WritePropertyName("y");
+        writer.Write(vector.y);
+        writer.WritePropertyName("z");
+        writer.Write(vector.z);
         writer.WriteObjectEnd();
     }
 

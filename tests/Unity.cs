@@ -20,6 +20,10 @@ static class Unity
 	// A fresh engine with an empty data folder; returns the folder.
 	public static string Start()
 	{
+		// Engine.Start destroys without messages; a frontend's views leave the game's static events
+		// (DlcManager's downloads...) only when it is destroyed for real.
+		foreach (var frontend in UnityEngine.Object.FindObjectsOfType(typeof(GuiFrontend)))
+			UnityEngine.Object.DestroyImmediate(((Component)frontend).gameObject);
 		string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		// The settings that ship with the game, as the player installs them on a first start.
 		Directory.CreateDirectory(Path.Combine(data, "Settings"));

@@ -94,15 +94,17 @@ namespace Server
 					SendFile(context.Request.Url.AbsolutePath, response);
 				}
 			}
-			catch (Exception e)
+			catch (Exception e) when (m_Listener.IsListening)
 			{
 				Console.Error.WriteLine("GameServer: " + context.Request.Url + ": " + e);
 				response.StatusCode = 500;
 			}
-			finally
+			catch (Exception)
 			{
-				response.Close();
+				// stopped while answering: the connection is gone
+				return;
 			}
+			response.Close();
 		}
 
 		void SendFile(string urlPath, HttpListenerResponse response)

@@ -20,6 +20,10 @@ namespace UnityEngine
 		string m_Error;
 		float m_Progress;
 		volatile bool m_Done;
+		// A transfer takes at least MinTransferTime of game time, as over a phone's network, so that the game
+		// sees its downloads in progress whatever the speed of loopback.
+		const float MinTransferTime = 0.3f;
+		readonly float m_ReadyTime;
 		AssetBundle m_AssetBundle;
 
 		public WWW(string url) : this(url, null, null, null)
@@ -33,6 +37,7 @@ namespace UnityEngine
 		WWW(string url, byte[] postData, Dictionary<string, string> headers, string cacheFile)
 		{
 			m_Url = url;
+			m_ReadyTime = Time.time + MinTransferTime;
 			Task.Run(() => Fetch(postData, headers, cacheFile));
 		}
 
@@ -42,23 +47,24 @@ namespace UnityEngine
 			return new WWW(url, null, null, Caching.FileFor(url, version));
 		}
 
-		public bool isDone { get { return m_Done; } }
-		public float progress { get { return m_Progress; } }
-		public string error { get { return m_Done ? m_Error : null; } }
-		public byte[] bytes { get { return m_Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
+		bool Done { get { return m_Done && Time.time >= m_ReadyTime; } }
+		public bool isDone { get { return Done; } }
+		public float progress { get { return Done ? 1f : Mathf.Min(m_Progress, 0.99f); } }
+		public string error { get { return Done ? m_Error : null; } }
+		public byte[] bytes { get { return Done && m_Bytes != null ? m_Bytes : new byte[0]; } }
 		public string text { get { return new UTF8Encoding(false).GetString(bytes).TrimStart('\uFEFF'); } }
 
 		public AssetBundle assetBundle
 		{
 			get
 			{
-				if (m_AssetBundle == null && m_Done && m_Bytes != null)
+				if (m_AssetBundle == null && Done && m_Bytes != null)
 					m_AssetBundle = AssetBundle.FromBytes(m_Bytes, m_Url);
 				return m_AssetBundle;
 			}
 		}
 
-		internal override bool keepWaiting { get { return !m_Done; } }
+		internal override bool keepWaiting { get { return !Done; } }
 
 		// Stops a running request.
 		public void Dispose()
