@@ -7,7 +7,6 @@ using UnityEngine;
 public class AnimParam
 {
 	public string Name;
-	public float OnValue = 1f;
 	public float OffValue = 0f;
 
 	public bool IsOn(Animator animator)

@@ -6,10 +6,6 @@ using System;
 /// </summary>
 public interface IRemoteService
 {
-	void Connect();
-
 	// callback gets whether the connection succeeded
 	void Connect(Action<bool> callback);
-
-	bool IsReady();
 }

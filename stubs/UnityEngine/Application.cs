@@ -52,7 +52,6 @@ namespace UnityEngine {
 		public static int targetFrameRate { get; set; }
 		public static ThreadPriority backgroundLoadingPriority { get; set; }
 
-		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
 
 		public static bool isLoadingLevel { get { return s_PendingLoad != null; } }
 

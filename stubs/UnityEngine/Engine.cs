@@ -11,15 +11,13 @@
 //   Engine.Quit()                     OnApplicationQuit, PlayerPrefs.Save, then everything destroyed (OnDisable, OnDestroy):
 //       the scene, then the DontDestroyOnLoad objects, each last made first.
 //   Engine.QuitRequested              set by Application.Quit; the host then calls Engine.Quit().
-//   Engine.Focus(bool), Engine.Pause(bool)   OnApplicationFocus / OnApplicationPause to all.
-//   Engine.SetScreen(int width, int height, float dpi)
+//   Engine.Focus(bool)                OnApplicationFocus to all. The screen is 1280x720 at 160 dpi.
 //   Input for the next frame (one state per finger/button/key per frame; it lasts until changed; between frames
 //   Input shows what the last frame saw):
 //   Engine.Touch(int fingerId, TouchPhase phase, float x, float y)   Began, Moved, Stationary, Ended, Canceled;
 //       in the frame after, an Ended/Canceled touch is gone and a Began/Moved one is Stationary. The first touch
 //       also drives mouse button 0 and the mouse position, as on a phone.
-//   Engine.Mouse(float x, float y), Engine.MouseButton(int button, bool down), Engine.Key(KeyCode key, bool down),
-//   Engine.Axis(string name, float value), Engine.Type(string text) (Input.inputString for one frame).
+//   Engine.Key(KeyCode key, bool down).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -135,38 +133,19 @@ namespace UnityEngine {
 				Send(c, "OnApplicationFocus", focused);
 		}
 
-		public static void Pause(bool paused) {
-			foreach (Component c in Live("OnApplicationPause"))
-				Send(c, "OnApplicationPause", paused);
-		}
 
-		public static void SetScreen(int width, int height, float dpi) {
-			Screen.Set(width, height, dpi);
-		}
 
 		public static void Touch(int fingerId, TouchPhase phase, float x, float y) {
 			Input.FeedTouch(fingerId, phase, new Vector2(x, y));
 		}
 
-		public static void Mouse(float x, float y) {
-			Input.FeedMouse(new Vector3(x, y, 0));
-		}
 
-		public static void MouseButton(int button, bool down) {
-			Input.FeedMouseButton(button, down);
-		}
 
 		public static void Key(KeyCode key, bool down) {
 			Input.FeedKey(key, down);
 		}
 
-		public static void Axis(string name, float value) {
-			Input.FeedAxis(name, value);
-		}
 
-		public static void Type(string text) {
-			Input.FeedText(text);
-		}
 
 		// --- The scene ---
 

@@ -55,15 +55,14 @@ namespace UnityEngine {
 		static readonly HashSet<KeyCode> s_Keys = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
-		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static Vector3 s_MousePosition;
 		// Fed since the last frame.
 		static readonly List<Touch> s_FedTouches = new List<Touch>();
 		static readonly List<KeyValuePair<int, bool>> s_FedButtons = new List<KeyValuePair<int, bool>>();
 		static readonly List<KeyValuePair<KeyCode, bool>> s_FedKeys = new List<KeyValuePair<KeyCode, bool>>();
-		static string s_FedText = "";
 
-		public static string inputString { get; private set; }
+		// No device here types or moves an axis.
+		public static string inputString { get { return ""; } }
 
 		public static Touch[] touches { get { return s_Touches.ToArray(); } }
 
@@ -96,8 +95,7 @@ namespace UnityEngine {
 		}
 
 		public static float GetAxis(string axisName) {
-			float value;
-			return s_Axes.TryGetValue(axisName, out value) ? value : 0;
+			return 0;
 		}
 
 		public static string[] GetJoystickNames() {
@@ -111,25 +109,13 @@ namespace UnityEngine {
 			s_FedTouches.Add(new Touch { fingerId = fingerId, phase = phase, position = position, tapCount = 1 });
 		}
 
-		internal static void FeedMouse(Vector3 position) {
-			s_MousePosition = position;
-		}
 
-		internal static void FeedMouseButton(int button, bool down) {
-			s_FedButtons.Add(new KeyValuePair<int, bool>(button, down));
-		}
 
 		internal static void FeedKey(KeyCode key, bool down) {
 			s_FedKeys.Add(new KeyValuePair<KeyCode, bool>(key, down));
 		}
 
-		internal static void FeedAxis(string name, float value) {
-			s_Axes[name] = value;
-		}
 
-		internal static void FeedText(string text) {
-			s_FedText += text;
-		}
 
 		// Before a frame: what the last frame saw moves on (lifted touches are gone, the others stand still until
 		// moved, presses are no longer new), then what was fed since applies.
@@ -170,8 +156,6 @@ namespace UnityEngine {
 				if (fed.Value ? s_Keys.Add(fed.Key) : s_Keys.Remove(fed.Key))
 					(fed.Value ? s_KeysDown : s_KeysUp).Add(fed.Key);
 			s_FedKeys.Clear();
-			inputString = s_FedText;
-			s_FedText = "";
 		}
 
 		internal static void Reset() {
@@ -185,10 +169,7 @@ namespace UnityEngine {
 			s_ButtonsUp.Clear();
 			s_KeysDown.Clear();
 			s_KeysUp.Clear();
-			s_Axes.Clear();
 			s_MousePosition = Vector3.zero;
-			s_FedText = "";
-			inputString = "";
 		}
 	}
 }

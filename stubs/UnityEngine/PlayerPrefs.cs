@@ -62,10 +62,6 @@ namespace UnityEngine {
 			return text == null ? defaultValue : float.Parse(text, CultureInfo.InvariantCulture);
 		}
 
-		public static void SetFloat(string key, float value) {
-			s_Values[key] = new string[] { "float", value.ToString("R", CultureInfo.InvariantCulture) };
-		}
-
 		public static string GetString(string key) {
 			return GetString(key, "");
 		}

@@ -6,11 +6,6 @@ namespace UnityEngine {
 
 		public static float value { get { return (float)s_Random.NextDouble(); } }
 
-		// Both ends included.
-		public static float Range(float min, float max) {
-			return min + (float)s_Random.NextDouble() * (max - min);
-		}
-
 		// max excluded (min when max <= min).
 		public static int Range(int min, int max) {
 			return max <= min ? min : s_Random.Next(min, max);

@@ -1,4 +1,4 @@
-// Unity engine stand-in: UnityEngine.Screen (its size set by the host) and SleepTimeout.
+// Unity engine stand-in: UnityEngine.Screen (a 1280x720 screen at 160 dpi) and SleepTimeout.
 namespace UnityEngine {
 
 	public static class SleepTimeout {
@@ -13,14 +13,10 @@ namespace UnityEngine {
 		public static int sleepTimeout { get; set; }
 
 		internal static void Reset() {
-			Set(1280, 720, 160);
+			width = 1280;
+			height = 720;
+			dpi = 160;
 			sleepTimeout = SleepTimeout.SystemSetting;
-		}
-
-		internal static void Set(int w, int h, float d) {
-			width = w;
-			height = h;
-			dpi = d;
 		}
 	}
 }

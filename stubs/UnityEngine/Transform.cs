@@ -41,10 +41,6 @@ namespace UnityEngine {
 			return m_Children.ToArray().GetEnumerator();
 		}
 
-		public void SetParent(Transform parent) {
-			SetParent(parent, true);
-		}
-
 		public void SetParent(Transform parent, bool worldPositionStays) {
 			if (parent == m_Parent)
 				return;
@@ -203,10 +199,6 @@ namespace UnityEngine {
 
 		public Vector3 TransformDirection(Vector3 direction) {
 			return rotation * direction;
-		}
-
-		public void LookAt(Transform target) {
-			LookAt(target.position);
 		}
 
 		public void LookAt(Vector3 worldPosition) {
