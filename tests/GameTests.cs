@@ -48,18 +48,10 @@ Manual/Book : Book
 ";
 
 	// The kit scene's frontend without the hub's and the kit scene's own screens.
-	public class Frontend : GuiFrontendTelrotro
-	{
-		protected override void OnShowPhotoEditor(bool show, int modelNameId, string packageName) { }
-		protected override void PushTutorial() { }
-		protected override void OnAppFocus() { }
-		protected override void OnAppPause() { }
-	}
-
 	// The paint shop screen with its paint and category lists, and the yes/no popup it asks with.
 	const string PaintScene = @"
 GameGui : GameGui ChooseModel
-Gui : GameTests+Frontend
+Gui : TestFrontend
 Gui/Screen_PaintShop : GuiMenuPaintShop
 Gui/Screen_PaintShop/button_Assemble : GuiButton
 Gui/Screen_PaintShop/button_ResetZoom : GuiButton

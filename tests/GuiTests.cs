@@ -7,14 +7,6 @@ using Xunit;
 public class GuiTests
 {
 	// The game's two frontends need the hub or the game; this one adds nothing to GuiFrontendTelrotro.
-	public class TestFrontend : GuiFrontendTelrotro
-	{
-		protected override void OnShowPhotoEditor(bool show, int modelNameId, string packageName) { }
-		protected override void PushTutorial() { }
-		protected override void OnAppFocus() { }
-		protected override void OnAppPause() { }
-	}
-
 	// Views that write their lifecycle calls to Log.
 	public static readonly List<string> Log = new List<string>();
 
@@ -51,7 +43,7 @@ public class GuiTests
 	const string Scene = @"
 Options : Options
 Tutorial : Tutorial
-Gui : GuiTests+TestFrontend
+Gui : TestFrontend
   m_DefaultViews = [Gui/Screen_Hub]
 Gui/Screen_Hub : GuiTests+LogScreen GuiGroup
 Gui/Menu_A : GuiTests+LogMenu GuiGroup

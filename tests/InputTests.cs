@@ -37,7 +37,7 @@ Tutorial : Tutorial
 Player : Player AudioSource
 Widget : InputTests+Widget
   Area = (100, 100, 200, 100)
-Gui : GuiTests+TestFrontend
+Gui : TestFrontend
   m_DefaultViews = [Gui/Screen_Hub]
 Gui/Screen_Hub : GuiMenuSimple GuiGroup
 Gui/Screen_Hub/Button : GuiButton GuiTransform

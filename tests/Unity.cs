@@ -49,3 +49,12 @@ static class Unity
 		throw new MissingFieldException(target.GetType().Name, name);
 	}
 }
+
+// The game's frontend base with no scene of its own around it (the hub and building scenes' frontends need theirs).
+public class TestFrontend : GuiFrontendTelrotro
+{
+	protected override void OnShowPhotoEditor(bool show, int modelNameId, string packageName) { }
+	protected override void PushTutorial() { }
+	protected override void OnAppFocus() { }
+	protected override void OnAppPause() { }
+}
