@@ -19,7 +19,7 @@ public class GuiCoreList : GuiControl
 	[NonSerialized] private int m_ItemsCount;
 	[NonSerialized] private int m_Selection = -1;
 	[NonSerialized] private int m_PressedIndex = -1;
-	[NonSerialized] private bool m_InvalidateWhenVisible;
+	[NonSerialized] private bool m_RebuildPending;
 
 	// (list, previous selection, new selection)
 	public Action<GuiWidget, int, int> ItemChanged;
@@ -33,16 +33,7 @@ public class GuiCoreList : GuiControl
 		set
 		{
 			m_DataProvider = value;
-			// A hidden list (a view being initialized) rebuilds when it is shown: providers may
-			// set up their items after handing themselves over.
-			if (gameObject.activeInHierarchy)
-			{
-				Invalidate();
-			}
-			else
-			{
-				m_InvalidateWhenVisible = true;
-			}
+			Invalidate();
 		}
 	}
 
@@ -102,18 +93,37 @@ public class GuiCoreList : GuiControl
 		}
 	}
 
-	// Rebuilds the renderers from the data provider.
+	// Rebuilds the renderers from the data provider at the list's next update, once for the
+	// changes made meanwhile and after the caller's handler has returned (the handlers of a
+	// tutorial step's advance invalidate, and the renderers' own events advance the next step); a
+	// hidden list (a view being initialized) rebuilds when it is shown, as providers may set up
+	// their items after handing themselves over. The item count and the layout follow at once.
 	public void Invalidate()
 	{
-		m_InvalidateWhenVisible = false;
+		m_RebuildPending = true;
+		if (gameObject.activeInHierarchy)
+		{
+			Resize();
+		}
+	}
+
+	private int Resize()
+	{
 		GuiBehaviour template = ItemRenderer;
 		int count = (m_DataProvider != null && template != null) ? m_DataProvider.ItemsCount : 0;
 		while (m_Renderers.Count < count)
 		{
 			m_Renderers.Add(CreateRenderer(template, m_Renderers.Count));
 		}
-
 		m_ItemsCount = count;
+		Layout();
+		return count;
+	}
+
+	private void Rebuild()
+	{
+		m_RebuildPending = false;
+		int count = Resize();
 		for (int i = 0; i < m_Renderers.Count; ++i)
 		{
 			GuiBehaviour renderer = m_Renderers[i];
@@ -154,9 +164,18 @@ public class GuiCoreList : GuiControl
 	protected override void OnVisible()
 	{
 		base.OnVisible();
-		if (m_InvalidateWhenVisible)
+		if (m_RebuildPending)
 		{
-			Invalidate();
+			Rebuild();
+		}
+	}
+
+	protected override void OnUpdate()
+	{
+		base.OnUpdate();
+		if (m_RebuildPending)
+		{
+			Rebuild();
 		}
 	}
 

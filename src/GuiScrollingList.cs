@@ -91,11 +91,15 @@ public class GuiScrollingList : GuiCoreList
 		m_Decided = true;
 	}
 
-	// Selects the item; signal raises ItemChanged even when it was selected already, scrollTo
-	// scrolls it into view.
+	// Selects the item; signal raises ItemChanged even when it was selected already and redraws the
+	// items, scrollTo scrolls it into view.
 	public void SetSelection(int index, bool signal = true, bool scrollTo = false)
 	{
 		Select(index, signal, signal);
+		if (signal)
+		{
+			Invalidate();
+		}
 		if (scrollTo)
 		{
 			ScrollToIndex(index);

@@ -47,10 +47,11 @@ public class BuildSceneTests
 		Engine.Run(1f);
 	}
 
+	// A tap on the widget once it shows.
 	static void Tap(string path)
 	{
+		Assert.True(Host.RunUntil(() => GameObject.Find("/" + path) != null, 3f), path);
 		GameObject go = GameObject.Find("/" + path);
-		Assert.True(go != null, path);
 		Touch(go.GetComponent<GuiTransform>().ScreenPosition.center);
 	}
 
@@ -125,11 +126,10 @@ public class BuildSceneTests
 			LoadTutorialKit();
 			Model model = Game.Instance.Model;
 
-			// The lid opens, a bag comes out, and only then is Start offered.
+			// Start is offered once the lid is open: the kit's one bag comes out with it.
+			Assert.Null(GameObject.Find("/GuiFrontendMain/Screen_Box/button_StartAssembly"));
 			TouchObject("BoxManager/Box_Kit/Cover");
 			Assert.True(model.Box.isCoverOpened);
-			Assert.Null(GameObject.Find("/GuiFrontendMain/Screen_Box/button_StartAssembly"));
-			TouchObject(model.name + "/BoxContent/Bag_A");
 			Assert.True(model.Box.isBagOut);
 			Assert.Equal("Bag_A", model.Box.currentBag.name);
 
@@ -141,6 +141,72 @@ public class BuildSceneTests
 			Assert.False(model.Box.gameObject.activeSelf);
 			// The tutorial has gone on to the manual.
 			Assert.Equal(Tutorial.E_Progress.OpenManual, Tutorial.Instance.progress);
+		});
+	}
+
+	// A gesture of one or two fingers: their points frame by frame, down at the first, up at the last.
+	static void Gesture(Vector2[] finger0, Vector2[] finger1 = null)
+	{
+		for (int i = 0; i < finger0.Length; i++)
+		{
+			TouchPhase phase = i == 0 ? TouchPhase.Began : i == finger0.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+			Engine.Touch(0, phase, finger0[i].x, finger0[i].y);
+			if (finger1 != null)
+				Engine.Touch(1, phase, finger1[i].x, finger1[i].y);
+			Engine.Frame();
+		}
+	}
+
+	static Vector2[] Line(Vector2 from, Vector2 to, int steps = 8)
+	{
+		return Enumerable.Range(0, steps + 1).Select(i => from + (to - from) * (i / (float)steps)).ToArray();
+	}
+
+	static void RunUntil(Tutorial.E_Progress progress)
+	{
+		Assert.True(Host.RunUntil(() => Tutorial.Instance.progress == progress, 5f), "at " + Tutorial.Instance.progress);
+	}
+
+	[Fact]
+	public void TutorialWorkbenchStepsFollowTheTouches()
+	{
+		WithLog(() =>
+		{
+			LoadTutorialKit();
+			TouchObject("BoxManager/Box_Kit/Cover");
+			Tap("GuiFrontendMain/Screen_Box/button_StartAssembly");
+			RunUntil(Tutorial.E_Progress.OpenManual);
+
+			// The manual (more than two pages) is shown; a drag from its right page to the left turns it.
+			Manual manual = Game.Instance.AssemblyManual;
+			Assert.True(Host.RunUntil(() => manual.isShown && Tutorial.Instance.hintShown, 3f));
+			Camera camera = GameCamera.Instance.CurrentCamera;
+			Vector3 left = camera.WorldToScreenPoint(manual.leftDownCornerW), right = camera.WorldToScreenPoint(manual.rightUpCornerW);
+			float y = (left.y + right.y) / 2;
+			Gesture(Line(new Vector2(Mathf.Lerp(left.x, right.x, 0.9f), y), new Vector2(Mathf.Lerp(left.x, right.x, 0.1f), y)));
+			RunUntil(Tutorial.E_Progress.DragPart);
+			Assert.Equal(1, manual.LeftPageIndex);
+
+			// Inventory item 1 dragged up onto the kit joins it.
+			Rect item = ((GuiInventory)UnityEngine.Object.FindObjectOfType(typeof(GuiInventory))).GetItemPosition(1);
+			Vector2 start = new Vector2(item.center.x, Screen.height - item.center.y), middle = new Vector2(640, 360);
+			Gesture(Line(start, start + new Vector2(0, 40), 2).Concat(Line(start + new Vector2(0, 40), middle)).ToArray());
+			RunUntil(Tutorial.E_Progress.Orbit);
+			Assert.Single(Game.Instance.Model.WorkGroup.parts);
+
+			// Swipe, pinch, two-finger drag (twice) and double tap.
+			Gesture(Line(new Vector2(500, 360), new Vector2(650, 360), 3));
+			RunUntil(Tutorial.E_Progress.Zoom);
+			Gesture(Line(new Vector2(340, 360), new Vector2(580, 360), 6), Line(new Vector2(940, 360), new Vector2(700, 360), 6));
+			RunUntil(Tutorial.E_Progress.Pan);
+			for (int i = 0; i < 2; i++)
+				Gesture(Line(new Vector2(200, 300), new Vector2(1000, 300), 10), Line(new Vector2(200, 420), new Vector2(1000, 420), 10));
+			RunUntil(Tutorial.E_Progress.ResetZoom);
+			Gesture(new[] { new Vector2(640, 300), new Vector2(640, 300) });
+			Gesture(new[] { new Vector2(640, 300), new Vector2(640, 300), new Vector2(640, 300) });
+			RunUntil(Tutorial.E_Progress.SlideInventory);
+			// Its inventory's third item can be placed: the step goes on to the next by itself.
+			RunUntil(Tutorial.E_Progress.ConnectFirstPart);
 		});
 	}
 }

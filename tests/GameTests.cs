@@ -83,18 +83,31 @@ Gui/Popup_YesNo/CloseButton : GuiButton GuiTransform
 
 	// The tutorial kit loaded in the scene as the hub hands it over, the tutorial at the step given; a
 	// data folder given is a next session. The scene's objects keep their names: the code finds them by path.
-	static string LoadKit(Tutorial.E_Progress tutorial, string scene = KitScene, string data = null)
+	static string LoadKit(Tutorial.E_Progress tutorial, string scene = KitScene, string data = null, Func<ModelInfo> kit = null)
 	{
 		if (data == null)
 			data = Unity.Start();
 		else
 			Engine.Start(Unity.Root, data);
 		GameSave.TutorialProgress = tutorial.ToString();
-		PersistentInfo.Instance.modelInfo = PersistentInfo.Instance.tutorialModelInfo;
+		PersistentInfo.Instance.modelInfo = kit != null ? kit() : PersistentInfo.Instance.tutorialModelInfo;
 		foreach (var root in Unity.Spawn(scene))
 			root.name = root.name.Replace("(Clone)", "");
 		Engine.Run(3f);
+		// A downloaded kit arrives when it arrives; its initialization then takes its frames.
+		Assert.True(Host.RunUntil(() => Game.Instance.Model != null));
+		Engine.Run(1f);
 		return data;
+	}
+
+	// The free kit of the download host (two bags), as the hub hands it over from the product index.
+	static ModelInfo DownloadableKit()
+	{
+		bool loaded = false;
+		ProductIndexLoader.Instance.ProductIndexLoaded += net => loaded = true;
+		ProductIndexLoader.Instance.Download();
+		Assert.True(Host.RunUntil(() => loaded));
+		return (ModelInfo)ProductIndexLoader.Instance.productInfo.Find(p => p.PackageName == "AlternateRotation");
 	}
 
 	// A drag of the group from where it is to its place in the kit, as the inventory drives it.
@@ -121,12 +134,13 @@ Gui/Popup_YesNo/CloseButton : GuiButton GuiTransform
 	[Fact]
 	public void KitLoadsIsBuiltBagByBagAndResumes()
 	{
-		string data = LoadKit(Tutorial.E_Progress.End);
+		using var server = Server.GameServer.Start();
+		string data = LoadKit(Tutorial.E_Progress.End, KitScene, null, DownloadableKit);
 
 		// The kit is loaded as the active kit, its box shown with no bag picked.
 		Model model = Game.Instance.Model;
-		Assert.Equal("DodgeViper_prefab", model.AssetBundleInfo.PackageName);
-		Assert.Equal("DodgeViper_prefab", GameSave.CurrentModel);
+		Assert.Equal("AlternateRotation", model.AssetBundleInfo.PackageName);
+		Assert.Equal("AlternateRotation", GameSave.CurrentModel);
 		Assert.True(model.Box.isShown);
 		Assert.Null(model.Box.currentBag);
 		Assert.Equal(0f, model.GetProgress());
@@ -168,7 +182,7 @@ Gui/Popup_YesNo/CloseButton : GuiButton GuiTransform
 		// kit is complete.
 		// (Leaving the app saves the kit; a quit would mark the game's singletons gone for good.)
 		Engine.Focus(false);
-		LoadKit(Tutorial.E_Progress.End, KitScene, data);
+		LoadKit(Tutorial.E_Progress.End, KitScene, data, DownloadableKit);
 		model = Game.Instance.Model;
 		Assert.False(model.Box.isShown);
 		Assert.Equal(new[] { "Axle", "Wheel" }, model.WorkGroup.parts.Select(p => p.name).Order());

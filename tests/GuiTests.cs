@@ -287,11 +287,14 @@ Gui/Popup_YesNo/Box/CloseButton : GuiButton GuiTransform
 			var pages = collection.GetChild<GuiScroller>("Models/scroller_ProductsTwo");
 			Assert.Equal(new[] { "AlternateRotation", "DodgeViper_prefab", "Hammer" }, Kits());
 			Assert.Equal(2, Shown(pages).Length);
+			// (a list redraws at its next update)
 			Tap(renderers[1]);
+			Engine.Frame();
 			Assert.Equal(1, categories.Selection);
 			Assert.Equal(new[] { "Hammer" }, Kits());
 			Assert.Single(Shown(pages));
 			Tap(renderers[0]);
+			Engine.Frame();
 			Assert.Equal(0, categories.Selection);
 			Assert.Equal(3, Kits().Length);
 			Assert.Equal(2, Shown(pages).Length);

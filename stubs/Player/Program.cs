@@ -73,10 +73,10 @@ namespace UnityPlayer
 			{
 				case "tap": Tap(rest); break;
 				case "drag": Drag(Centre(w[1]), Centre(w[2])); break;
-				case "touch": Touch(TouchPhase.Began, Point(w)); Touch(TouchPhase.Ended, Point(w)); break;
-				case "down": Touch(TouchPhase.Began, Point(w)); break;
-				case "move": Touch(TouchPhase.Moved, Point(w)); break;
-				case "up": Touch(TouchPhase.Ended, Point(w)); break;
+				case "touch": Touch(TouchPhase.Began, Points(w)); Touch(TouchPhase.Ended, Points(w)); break;
+				case "down": Touch(TouchPhase.Began, Points(w)); break;
+				case "move": Touch(TouchPhase.Moved, Points(w)); break;
+				case "up": Touch(TouchPhase.Ended, Points(w)); break;
 				case "key":
 					KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), w[1], true);
 					Engine.Key(key, true); Engine.Frame();
@@ -94,14 +94,20 @@ namespace UnityPlayer
 			return true;
 		}
 
-		static Vector2 Point(string[] w)
+		// X Y of finger 0, then X Y of finger 1 for a two-finger gesture (pinch, pan).
+		static Vector2[] Points(string[] w)
 		{
-			return new Vector2(float.Parse(w[1], CultureInfo.InvariantCulture), float.Parse(w[2], CultureInfo.InvariantCulture));
+			Vector2[] points = new Vector2[(w.Length - 1) / 2];
+			for (int i = 0; i < points.Length; i++)
+				points[i] = new Vector2(float.Parse(w[1 + 2 * i], CultureInfo.InvariantCulture), float.Parse(w[2 + 2 * i], CultureInfo.InvariantCulture));
+			return points;
 		}
 
-		static void Touch(TouchPhase phase, Vector2 p)
+		// The fingers touch in the same frame.
+		static void Touch(TouchPhase phase, params Vector2[] fingers)
 		{
-			Engine.Touch(0, phase, p.x, p.y);
+			for (int i = 0; i < fingers.Length; i++)
+				Engine.Touch(i, phase, fingers[i].x, fingers[i].y);
 			Engine.Frame();
 		}
 

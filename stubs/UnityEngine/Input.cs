@@ -56,6 +56,12 @@ namespace UnityEngine {
 		static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
 		static Vector3 s_MousePosition;
+		// A touch beginning this soon after a finger's last touch ended, near where it ended, is one more tap of a
+		// series (a double tap has tapCount 2), as the phone counts them.
+		const float MultiTapTime = 0.3f;
+		const float MultiTapDistance = 40f;
+		static readonly Dictionary<int, Touch> s_LastEnded = new Dictionary<int, Touch>();
+		static readonly Dictionary<int, float> s_LastEndTime = new Dictionary<int, float>();
 		// Fed since the last frame.
 		static readonly List<Touch> s_FedTouches = new List<Touch>();
 		static readonly List<KeyValuePair<int, bool>> s_FedButtons = new List<KeyValuePair<int, bool>>();
@@ -106,7 +112,7 @@ namespace UnityEngine {
 
 		internal static void FeedTouch(int fingerId, TouchPhase phase, Vector2 position) {
 			s_FedTouches.RemoveAll(t => t.fingerId == fingerId);
-			s_FedTouches.Add(new Touch { fingerId = fingerId, phase = phase, position = position, tapCount = 1 });
+			s_FedTouches.Add(new Touch { fingerId = fingerId, phase = phase, position = position });
 		}
 
 
@@ -134,11 +140,23 @@ namespace UnityEngine {
 			foreach (Touch fed in s_FedTouches) {
 				int index = s_Touches.FindIndex(t => t.fingerId == fed.fingerId);
 				Touch touch = fed;
+				if (fed.phase == TouchPhase.Began) {
+					Touch last;
+					bool again = s_LastEnded.TryGetValue(fed.fingerId, out last) && Time.realtimeSinceStartup - s_LastEndTime[fed.fingerId] <= MultiTapTime
+						&& Vector2.Distance(last.position, fed.position) <= MultiTapDistance;
+					touch.tapCount = again ? last.tapCount + 1 : 1;
+				} else {
+					touch.tapCount = index >= 0 ? s_Touches[index].tapCount : 1;
+				}
 				if (index < 0) {
 					s_Touches.Add(touch);
 				} else {
 					touch.deltaPosition = fed.phase == TouchPhase.Began ? Vector2.zero : fed.position - s_Touches[index].position;
 					s_Touches[index] = touch;
+				}
+				if (fed.phase == TouchPhase.Ended) {
+					s_LastEnded[fed.fingerId] = touch;
+					s_LastEndTime[fed.fingerId] = Time.realtimeSinceStartup;
 				}
 				// The first touch is also the mouse, as on a phone.
 				if (s_Touches[0].fingerId == fed.fingerId) {
@@ -161,6 +179,8 @@ namespace UnityEngine {
 		internal static void Reset() {
 			s_Touches.Clear();
 			s_FedTouches.Clear();
+			s_LastEnded.Clear();
+			s_LastEndTime.Clear();
 			s_Buttons.Clear();
 			s_FedButtons.Clear();
 			s_Keys.Clear();
