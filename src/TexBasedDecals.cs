@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -170,53 +171,28 @@ public class TexBasedDecals : MonoBehaviour
 				continue;
 			}
 
-			Vector2 uv0 = Scale(uvs[triangles[t]], width, height);
-			Vector2 uv1 = Scale(uvs[triangles[t + 1]], width, height);
-			Vector2 uv2 = Scale(uvs[triangles[t + 2]], width, height);
-			float area = Cross(uv1 - uv0, uv2 - uv0);
-			if (Mathf.Abs(area) < 1e-6f)
+			Rasterize(Scale(uvs[triangles[t]], width, height), Scale(uvs[triangles[t + 1]], width, height),
+				Scale(uvs[triangles[t + 2]], width, height), width, height, (x, y, w) =>
 			{
-				continue;
-			}
-
-			int xMin = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(uv0.x, Mathf.Min(uv1.x, uv2.x))));
-			int xMax = Mathf.Min(width - 1, Mathf.CeilToInt(Mathf.Max(uv0.x, Mathf.Max(uv1.x, uv2.x))));
-			int yMin = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(uv0.y, Mathf.Min(uv1.y, uv2.y))));
-			int yMax = Mathf.Min(height - 1, Mathf.CeilToInt(Mathf.Max(uv0.y, Mathf.Max(uv1.y, uv2.y))));
-
-			for (int y = yMin; y <= yMax; y++)
-			{
-				for (int x = xMin; x <= xMax; x++)
+				Vector3 c = c0 * w.x + c1 * w.y + c2 * w.z;
+				if (!Inside(c) || (depth != null && c.z > DepthAt(depth, c) + DepthTolerance))
 				{
-					Vector2 p = new Vector2(x + 0.5f, y + 0.5f);
-					float w0 = Cross(uv1 - p, uv2 - p) / area;
-					float w1 = Cross(uv2 - p, uv0 - p) / area;
-					float w2 = 1f - w0 - w1;
-					if (w0 < 0f || w1 < 0f || w2 < 0f)
-					{
-						continue;
-					}
-
-					Vector3 c = c0 * w0 + c1 * w1 + c2 * w2;
-					if (!Inside(c) || (depth != null && c.z > DepthAt(depth, c) + DepthTolerance))
-					{
-						continue;
-					}
-
-					Color sample = texture.GetPixelBilinear(c.x * 0.5f + 0.5f, c.y * 0.5f + 0.5f);
-					int index = y * width + x;
-					if (decal.IsRubber)
-					{
-						pixels[index] = Color.Lerp(pixels[index], Color.clear, sample.a);
-					}
-					else
-					{
-						Color color = sample * decal.Color;
-						color.a = 1f;
-						pixels[index] = Color.Lerp(pixels[index], color, sample.a);
-					}
+					return;
 				}
-			}
+
+				Color sample = texture.GetPixelBilinear(c.x * 0.5f + 0.5f, c.y * 0.5f + 0.5f);
+				int index = y * width + x;
+				if (decal.IsRubber)
+				{
+					pixels[index] = Color.Lerp(pixels[index], Color.clear, sample.a);
+				}
+				else
+				{
+					Color color = sample * decal.Color;
+					color.a = 1f;
+					pixels[index] = Color.Lerp(pixels[index], color, sample.a);
+				}
+			});
 		}
 	}
 
@@ -256,7 +232,17 @@ public class TexBasedDecals : MonoBehaviour
 
 	private static void RasterizeDepth(Vector3 c0, Vector3 c1, Vector3 c2, float[] depth)
 	{
-		Vector2 p0 = Cell(c0), p1 = Cell(c1), p2 = Cell(c2);
+		Rasterize(Cell(c0), Cell(c1), Cell(c2), DepthGridSize, DepthGridSize, (x, y, w) =>
+		{
+			int index = y * DepthGridSize + x;
+			depth[index] = Mathf.Min(depth[index], c0.z * w.x + c1.z * w.y + c2.z * w.z);
+		});
+	}
+
+	// Calls pixel with each cell of the grid whose centre lies in the triangle, and the centre's weights
+	// of the three corners.
+	private static void Rasterize(Vector2 p0, Vector2 p1, Vector2 p2, int width, int height, Action<int, int, Vector3> pixel)
+	{
 		float area = Cross(p1 - p0, p2 - p0);
 		if (Mathf.Abs(area) < 1e-6f)
 		{
@@ -264,9 +250,9 @@ public class TexBasedDecals : MonoBehaviour
 		}
 
 		int xMin = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(p0.x, Mathf.Min(p1.x, p2.x))));
-		int xMax = Mathf.Min(DepthGridSize - 1, Mathf.CeilToInt(Mathf.Max(p0.x, Mathf.Max(p1.x, p2.x))));
+		int xMax = Mathf.Min(width - 1, Mathf.CeilToInt(Mathf.Max(p0.x, Mathf.Max(p1.x, p2.x))));
 		int yMin = Mathf.Max(0, Mathf.FloorToInt(Mathf.Min(p0.y, Mathf.Min(p1.y, p2.y))));
-		int yMax = Mathf.Min(DepthGridSize - 1, Mathf.CeilToInt(Mathf.Max(p0.y, Mathf.Max(p1.y, p2.y))));
+		int yMax = Mathf.Min(height - 1, Mathf.CeilToInt(Mathf.Max(p0.y, Mathf.Max(p1.y, p2.y))));
 
 		for (int y = yMin; y <= yMax; y++)
 		{
@@ -276,14 +262,10 @@ public class TexBasedDecals : MonoBehaviour
 				float w0 = Cross(p1 - p, p2 - p) / area;
 				float w1 = Cross(p2 - p, p0 - p) / area;
 				float w2 = 1f - w0 - w1;
-				if (w0 < 0f || w1 < 0f || w2 < 0f)
+				if (w0 >= 0f && w1 >= 0f && w2 >= 0f)
 				{
-					continue;
+					pixel(x, y, new Vector3(w0, w1, w2));
 				}
-
-				float z = c0.z * w0 + c1.z * w1 + c2.z * w2;
-				int index = y * DepthGridSize + x;
-				depth[index] = Mathf.Min(depth[index], z);
 			}
 		}
 	}
