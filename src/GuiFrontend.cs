@@ -47,6 +47,7 @@ public class GuiFrontend : MonoBehaviour
 	[NonSerialized] private bool m_StatesDirty;
 	[NonSerialized] private bool m_ProcessingStates;
 	[NonSerialized] private bool m_Initialized;
+	[NonSerialized] private bool m_ViewsHidden;
 	[NonSerialized] private GuiCanvas m_Canvas;
 	[NonSerialized] private FrontendInput m_Input;
 	[NonSerialized] private AudioSource m_Audio;
@@ -314,6 +315,15 @@ public class GuiFrontend : MonoBehaviour
 		m_Initialized = true;
 		OnInitialize();
 		OnShow();
+		// The views hidden at their initialization get their Start now, as the scene's other objects
+		// do, and are hidden again at the first update.
+		foreach (GuiView view in m_Views)
+		{
+			if (!view.IsVisible)
+			{
+				view.gameObject.SetActive(true);
+			}
+		}
 	}
 
 	private void Update()
@@ -321,6 +331,17 @@ public class GuiFrontend : MonoBehaviour
 		if (!m_Initialized)
 		{
 			return;
+		}
+		if (!m_ViewsHidden)
+		{
+			m_ViewsHidden = true;
+			foreach (GuiView view in m_Views)
+			{
+				if (!view.IsVisible)
+				{
+					view.gameObject.SetActive(false);
+				}
+			}
 		}
 		ProcessViewStates();
 		Canvas.Update();
