@@ -4,7 +4,9 @@ using UnityEngine;
 public delegate void GuiButtonHandler(GuiButton button);
 
 // A control that is pressed and released by touch: Pressed on touch down, Released on a touch
-// that ends on it, Repeated while it is held. Its text is the GuiText child named LABEL.
+// that ends on it, Repeated while it is held. Its text is the GuiText child named LABEL. The scene
+// may name the Released handler (a public method of a component that takes the button), as a debug
+// view hooks a tool's method; the code's own handler replaces it.
 public class GuiButton : GuiControl
 {
 	public const string LABEL = "Label";
@@ -15,6 +17,9 @@ public class GuiButton : GuiControl
 	public GuiButtonHandler Released;
 	public GuiButtonHandler Pressed;
 	public GuiButtonHandler Repeated;
+
+	[SerializeField] private MonoBehaviour m_ReleasedTarget;
+	[SerializeField] private string m_ReleasedMethod;
 
 	[NonSerialized] private bool m_IsDown;
 	[NonSerialized] private float m_NextRepeatTime;
@@ -68,6 +73,16 @@ public class GuiButton : GuiControl
 		if (label != null)
 		{
 			label.TextID = textID;
+		}
+	}
+
+	protected override void OnInitialize()
+	{
+		base.OnInitialize();
+
+		if (m_ReleasedTarget != null)
+		{
+			Released = (GuiButtonHandler)Delegate.CreateDelegate(typeof(GuiButtonHandler), m_ReleasedTarget, m_ReleasedMethod);
 		}
 	}
 

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Holds a stack of views: its views are its child objects that carry a GuiView. At Start it
-// initializes them (hidden), then itself, then shows itself (OnShow). It takes the input through
+// initializes them (hidden), then itself, then shows itself (OnShow) and pushes the views that the
+// scene names to start with (the game's frontends push theirs themselves). It takes the input through
 // an InputController registered with InputManager: a touch goes to the control under it in the
 // top view and to the controls above that one, then down the stack as each view's InputOpacity
 // allows; the control that gets a touch's begin gets the rest of that touch. Escape goes to the
@@ -38,6 +39,8 @@ public class GuiFrontend : MonoBehaviour
 			return m_Frontend.ProcessInput(evt);
 		}
 	}
+
+	[SerializeField] private GuiView[] m_StartViews = new GuiView[0];
 
 	[NonSerialized] private readonly List<GuiView> m_Views = new List<GuiView>();
 	[NonSerialized] private readonly List<GuiView> m_Stack = new List<GuiView>();
@@ -315,6 +318,10 @@ public class GuiFrontend : MonoBehaviour
 		m_Initialized = true;
 		OnInitialize();
 		OnShow();
+		foreach (GuiView view in m_StartViews)
+		{
+			PushView(view);
+		}
 		// The views hidden at their initialization get their Start now, as the scene's other objects
 		// do, and are hidden again at the first update.
 		foreach (GuiView view in m_Views)

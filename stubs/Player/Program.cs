@@ -1,5 +1,5 @@
 // Stand-in for the Unity player (the host program): starts the server stand-in on loopback, loads scene `hub`
-// and runs frames, driven by commands from --script FILE or standard input (see README.md).
+// (or the one --scene names) and runs frames, driven by commands from --script FILE or standard input (see README.md).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,18 +16,19 @@ namespace UnityPlayer
 
 		public static int Main(string[] args)
 		{
-			string data = ".player-data", script = null;
+			string data = ".player-data", script = null, scene = "hub";
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
 				if (args[i] == "--data") data = args[i + 1];
 				else if (args[i] == "--script") script = args[i + 1];
+				else if (args[i] == "--scene") scene = args[i + 1];
 			}
 			using (Server.GameServer.Start())
 			{
 				string root = FindProjectRoot();
 				InstallSettings(root, data);
 				Engine.Start(root, data);
-				Engine.LoadScene("hub");
+				Engine.LoadScene(scene);
 				Engine.Frame();
 				TextReader input = script != null ? new StreamReader(script) : Console.In;
 				string line;
@@ -86,6 +87,8 @@ namespace UnityPlayer
 					if (!TouchScreenKeyboard.Type(rest)) Debug.LogWarning("no keyboard is open");
 					Engine.Run(0.2f);
 					break;
+				// The picture the user picks in the album at its prompts (none: the user backs out).
+				case "album": EtceteraAndroid.AlbumPicture = rest.Length > 0 ? Path.GetFullPath(rest) : null; break;
 				case "wait": Engine.Run(float.Parse(w[1], CultureInfo.InvariantCulture)); break;
 				case "dump": Dump(rest); break;
 				case "quit": return false;

@@ -1,6 +1,7 @@
-// Unity engine stand-in: the importer of Resources assets that are not text (.png/.jpg textures, .mat materials, .mesh meshes, .wav/.ogg/.mp3 clips).
+// Unity engine stand-in: the importer of Resources assets that are not text (.png/.jpg textures, .mat materials, .mesh meshes, .wav/.ogg/.mp3 clips,
+// .anim animation clips).
 //
-// A .mat or .mesh file is plain text, one `name = value` a line ('#' at the start makes a comment line):
+// A .mat, .mesh or .anim file is plain text, one `name = value` a line ('#' at the start makes a comment line):
 //   shader = "Telrotro/BlitTextureNoAlpha"       the material's shader
 //   _Color = #ff8000ff                           a colour (#rrggbb or #rrggbbaa)
 //   _Intensity = 0.5                             a float
@@ -8,6 +9,7 @@
 //   _MainTex = @Textures/Logo                    a texture under Assets/Resources
 //   vertices = [(0, 0, 0), (1, 0, 0), (0, 1, 0)] a mesh's vertices
 //   triangles = [0, 1, 2]                        a mesh's triangle indices
+//   length = 4                                   an animation clip's seconds (its curves are not kept)
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -33,6 +35,13 @@ namespace UnityEngine
 				break;
 			case ".mesh":
 				asset = LoadMesh(file);
+				break;
+			case ".anim":
+				AnimationClip clip = new AnimationClip();
+				foreach (KeyValuePair<string, string> line in Lines(file))
+					if (line.Key == "length")
+						clip.length = ParseFloat(line.Value);
+				asset = clip;
 				break;
 			case ".wav":
 			case ".ogg":

@@ -1,5 +1,6 @@
 // Part of the Unity engine stand-in: automatic IMGUI layout. Controls stack one under another in
-// the current vertical group or area, as wide as it is less their 4-pixel margins.
+// the current vertical group or area, as wide as it is less their 4-pixel margins. Nothing is drawn:
+// a text area's text is logged when it shows a text other than the last one.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -22,6 +23,7 @@ namespace UnityEngine
 
 		static readonly List<Group> s_Groups = new List<Group>();
 		static int s_Frame = -1;
+		static string s_ShownText;
 
 		// Each frame starts with no groups.
 		static void StartFrame()
@@ -123,6 +125,11 @@ namespace UnityEngine
 		public static string TextArea(string text)
 		{
 			Place(LineHeight * text.Split('\n').Length + 2f * Padding);
+			if (text != s_ShownText)
+			{
+				s_ShownText = text;
+				Debug.Log(text);
+			}
 			return text;
 		}
 	}

@@ -48,10 +48,13 @@ namespace UnityEngine
 			Pixels[index] = p;
 		}
 
+		// The colour is converted once: a benchmark clears a 1280x720 target a thousand times.
 		internal void Fill(Color c)
 		{
-			for (int i = 0; i < m_Width * m_Height; i++)
-				Store(i, c);
+			Color32 p = c;
+			if (!HasAlpha)
+				p.a = 255;
+			System.Array.Fill(Pixels, p);
 		}
 
 		// The pixel at (x, y), wrapped or clamped as wrapMode says.

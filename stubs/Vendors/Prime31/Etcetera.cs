@@ -1,4 +1,4 @@
-// Stand-in for Prime31's Etcetera plugin: the web view and the rate-this-app prompt are only logged; the Android photo album holds the one picture that a test or the player names; image size and scaling work on that file through the engine's image code.
+// Stand-in for Prime31's Etcetera plugin: the web view, the rate-this-app prompt and the album's answer are logged; the Android photo album holds the one picture that a test or the player names; image size and scaling work on that file through the engine's image code.
 using System;
 using System.IO;
 using Prime31;
@@ -30,6 +30,11 @@ public static class EtceteraAndroid
 			// The game gets its own copy, named after the request, which it may scale in place.
 			picked = Path.Combine(Application.persistentDataPath, name + Path.GetExtension(AlbumPicture));
 			File.Copy(AlbumPicture, picked, true);
+			Debug.Log("EtceteraAndroid: the album hands over " + AlbumPicture);
+		}
+		else
+		{
+			Debug.Log("EtceteraAndroid: the user backs out of the album");
 		}
 		EtceteraAndroidManager.AlbumChooserAnswered(picked);
 	}

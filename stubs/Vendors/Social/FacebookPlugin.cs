@@ -1,6 +1,7 @@
-// Stand-in for the Facebook SDK: nobody is logged in and no login succeeds, so every action ends in failure on a later frame, through PluginState/LastError and the callback.
+// Stand-in for the Facebook SDK: nobody is logged in and no login succeeds, so every action ends in failure on a later frame, through PluginState/LastError and the callback, and is logged.
 using System;
 using System.Collections;
+using UnityEngine;
 
 public sealed class FacebookPlugin : SocialPlugin
 {
@@ -56,6 +57,7 @@ public sealed class FacebookPlugin : SocialPlugin
 		yield return null;
 		PluginState = State.FAILED;
 		LastError = action + ": no Facebook account on this device";
+		Debug.Log("Facebook: " + LastError);
 		if (callback != null) callback(PluginState, LastError);
 	}
 }
