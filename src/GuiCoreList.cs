@@ -69,9 +69,11 @@ public class GuiCoreList : GuiControl
 		get { return ItemRenderer != null ? ItemRenderer.transform : null; }
 	}
 
+	// The data provider's items, also while a hidden list waits for its rebuild (a list scrolls to
+	// an item before it is shown).
 	internal int ItemsCount
 	{
-		get { return m_ItemsCount; }
+		get { return (m_DataProvider != null && ItemRenderer != null) ? m_DataProvider.ItemsCount : 0; }
 	}
 
 	// The distance from one item to the next.
@@ -96,7 +98,7 @@ public class GuiCoreList : GuiControl
 	// Rebuilds the renderers from the data provider at the list's next update, once for the
 	// changes made meanwhile and after the caller's handler has returned (the handlers of a
 	// tutorial step's advance invalidate, and the renderers' own events advance the next step); a
-	// hidden list (a view being initialized) rebuilds when it is shown, as providers may set up
+	// hidden list (a view being initialized) rebuilds once it is shown, as providers may set up
 	// their items after handing themselves over. The item count and the layout follow at once.
 	public void Invalidate()
 	{
@@ -109,11 +111,10 @@ public class GuiCoreList : GuiControl
 
 	private int Resize()
 	{
-		GuiBehaviour template = ItemRenderer;
-		int count = (m_DataProvider != null && template != null) ? m_DataProvider.ItemsCount : 0;
+		int count = ItemsCount;
 		while (m_Renderers.Count < count)
 		{
-			m_Renderers.Add(CreateRenderer(template, m_Renderers.Count));
+			m_Renderers.Add(CreateRenderer(ItemRenderer, m_Renderers.Count));
 		}
 		m_ItemsCount = count;
 		Layout();
@@ -161,13 +162,12 @@ public class GuiCoreList : GuiControl
 		}
 	}
 
+	// A list that shows refills its renderers (they may drop their data while hidden) at its next
+	// update, after its view has set up the items in its own OnVisible.
 	protected override void OnVisible()
 	{
 		base.OnVisible();
-		if (m_RebuildPending)
-		{
-			Rebuild();
-		}
+		Invalidate();
 	}
 
 	protected override void OnUpdate()

@@ -402,6 +402,9 @@ public class GuiViewPopupShare : GuiView, IGuiListDataProvider
         {
             case E_ShareOption.Facebook:
             {
+                WriteImage(photoToSharePath, image);
+                Plugin_Miririo.filepath = photoToSharePath;
+                Plugin_Miririo.Sharemessage = message;
                 Plugin_Miririo.Share(1);
                 break;
             }
