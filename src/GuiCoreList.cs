@@ -6,8 +6,8 @@ using UnityEngine;
 // named ItemRenderer, which stays hidden. Invalidate makes one renderer per item of the data
 // provider (named after the template plus the index: ItemRenderer0, ItemRenderer1...), lays them
 // out one after the other from the template's rect (in a row when the list is wider than high,
-// else in a column) and lets the provider fill them. A tap on an item selects it and raises
-// ItemReleased.
+// else in a column) and lets the provider fill them. A tap on an item raises ItemReleased, then
+// selects it: a handler of the release still sees the selection the tap started from.
 public class GuiCoreList : GuiControl
 {
 	private const string ITEM_RENDERER = "ItemRenderer";
@@ -292,11 +292,11 @@ public class GuiCoreList : GuiControl
 		}
 
 		GuiBehaviour renderer = m_Renderers[index];
-		Select(index, true, false);
 		if (ItemReleased != null)
 		{
 			ItemReleased(this, renderer, index);
 		}
+		Select(index, true, false);
 		GuiListItemRenderer item = renderer as GuiListItemRenderer;
 		if (item != null)
 		{

@@ -65,8 +65,7 @@ public class PaintManager
     }
 
     /// <summary>
-    /// Sorting by category first and then by colour does not keep category order, because List.Sort
-    /// is not stable.
+    /// The colour sort keeps the category order: categories first, then colours within a category.
     /// </summary>
     public void SortPaints()
     {
@@ -81,10 +80,9 @@ public class PaintManager
 
     private static int CompareColor( Paint paint1, Paint paint2 )
     {
-        // Paints in different categories always compare as less, in either order, so this comparer
-        // alone does not order categories.
+        // Paints in different categories compare by their categories.
         if ( paint1.category != paint2.category )
-            return -1;
+            return CompareCategory( paint1, paint2 );
 
         float h1, s1, l1;
         float h2, s2, l2;

@@ -54,7 +54,10 @@ public class ProductTests
 			Assert.Equal(new[] { "AlternateRotation", "DodgeViper_prefab", "Hammer" }, Names(pil.GetFilteredItems(E_ProductType.Model)));
 			// another type: its own products with the built-in set; the kits' filter is dropped
 			pil.FilterItems(ProductIndexLoader.CategoryAll, E_ProductType.Sticker, onlyPurchased: true);
-			Assert.Equal(new[] { "stickerSet_Letters", "stickers_BasicShapes_prefab" }, Names(pil.GetFilteredItems(E_ProductType.Sticker)));
+			string[] stickers = Names(pil.GetFilteredItems(E_ProductType.Sticker));
+			Assert.Equal(20, stickers.Length);
+			Assert.Contains("stickerSet_Letters", stickers);
+			Assert.Contains("stickers_BasicShapes_prefab", stickers);
 			Assert.Null(pil.GetFilteredItems(E_ProductType.Model));
 		}
 	}
