@@ -10,7 +10,7 @@ public sealed class Contest : SingletonMonoBehaviourPersistent<Contest>
 	public event Action ContestStarted;
 	public event Action ContestFinished;
 
-	bool m_Active;
+	DateTime m_LastCheck;
 
 	public bool IsActiveNow
 	{
@@ -26,22 +26,28 @@ public sealed class Contest : SingletonMonoBehaviourPersistent<Contest>
 	}
 
 	/// <summary>
-	/// Compares the schedule with the last check, raises ContestStarted or ContestFinished on a
-	/// change and tells whether the contest runs now.
+	/// Raises ContestStarted or ContestFinished when the scheduled start or end has come since the
+	/// last check, and tells whether the contest runs now.
 	/// </summary>
 	public bool Check()
 	{
-		bool active = IsActiveNow;
-		if (active != m_Active)
+		DateTime now = CloudDateTime.UtcNow;
+		SocialSettings social = GameSettings.Social;
+		Action changed = null;
+		if (m_LastCheck < social.ContestStartsDate && social.ContestStartsDate <= now && now < social.ContestEndsDate)
 		{
-			m_Active = active;
-			Action changed = active ? ContestStarted : ContestFinished;
-			if (changed != null)
-			{
-				changed();
-			}
+			changed = ContestStarted;
 		}
-		return active;
+		else if (m_LastCheck < social.ContestEndsDate && social.ContestEndsDate <= now)
+		{
+			changed = ContestFinished;
+		}
+		m_LastCheck = now;
+		if (changed != null)
+		{
+			changed();
+		}
+		return IsActiveNow;
 	}
 
 	void Update()
@@ -51,7 +57,7 @@ public sealed class Contest : SingletonMonoBehaviourPersistent<Contest>
 
 	protected override void BaseAwake()
 	{
-		m_Active = IsActiveNow;
+		m_LastCheck = CloudDateTime.UtcNow;
 	}
 
 	protected override void BaseDestroy()

@@ -118,7 +118,9 @@ public class GuiBehaviour : MonoBehaviour
 
 	// Finds a widget by path below this one: "a/b/c" names the objects on the way. A leading '/'
 	// makes the first name a direct child; otherwise it is looked for at any depth, unless recursive
-	// is false. Without includeInvisible, hidden objects on the way are not entered.
+	// is false. Direct children are the nearest widgets below: an object without a widget on the way
+	// only groups them (as Parent skips it). Without includeInvisible, hidden objects on the way are
+	// not entered.
 	public T GetChild<T>(string path, bool recursive = true, bool includeInvisible = true) where T : GuiBehaviour
 	{
 		Transform child = FindPath(path, recursive, includeInvisible);
@@ -308,9 +310,9 @@ public class GuiBehaviour : MonoBehaviour
 					return found;
 				}
 			}
-			if (searchDeep)
+			if (searchDeep || child.GetComponent<GuiBehaviour>() == null)
 			{
-				Transform found = FindPath(child, names, true, includeInvisible);
+				Transform found = FindPath(child, names, searchDeep, includeInvisible);
 				if (found != null)
 				{
 					return found;

@@ -27,7 +27,14 @@ public class GuiView : MonoBehaviour
 	// hides them all), SemiTransparent the events it used, Transparent none.
 	public E_InputOpacity InputOpacity { get; set; } = E_InputOpacity.SemiTransparent;
 
-	public E_GuiStackModifier StackModifier { get; set; } = E_GuiStackModifier.None;
+	// Serialized: a view's scene may set it over the default that its class gives.
+	[SerializeField] private E_GuiStackModifier m_StackModifier = E_GuiStackModifier.None;
+
+	public E_GuiStackModifier StackModifier
+	{
+		get { return m_StackModifier; }
+		set { m_StackModifier = value; }
+	}
 
 	// The widget on the view's own object; a GuiGroup is added when there is none.
 	public GuiBehaviour Root

@@ -20,13 +20,13 @@ public class SocialSettings
     /// Contest start date and time
     /// </summary>
     [UnityEngine.SerializeField]
-    string ContestStarts;
+    public string ContestStarts;
 
     /// <summary>
     /// Contest end date and time
     /// </summary>
     [UnityEngine.SerializeField]
-    string ContestEnds;
+    public string ContestEnds;
 
     /// <summary>
     /// Construct default instance

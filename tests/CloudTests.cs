@@ -24,7 +24,7 @@ public class CloudTests
 	}
 
 	// GameSettings keeps its sections in statics: a new start of the game has none loaded.
-	static void ForgetLoadedSettings()
+	internal static void ForgetLoadedSettings()
 	{
 		foreach (FieldInfo f in typeof(GameSettings).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
 		{

@@ -19,7 +19,8 @@ public class HubSceneTests
 
 	// Runs the job on the hub of a player whose tutorial is done (skipped through the game's own
 	// Tutorial.Skip), once its loading sequence has ended; nothing may log an error or exception.
-	static void WithHub(Action<GuiFrontend> job)
+	// Before, if given, runs in the fresh data folder before the hub loads.
+	internal static void WithHub(Action<GuiFrontend> job, Action before = null)
 	{
 		Unity.Start();
 		Logged.Clear();
@@ -29,6 +30,7 @@ public class HubSceneTests
 			using (GameServer.Start())
 			{
 				Tutorial.Instance.Skip();
+				if (before != null) before();
 				Engine.LoadScene("hub");
 				Assert.True(Host.RunUntil(() => Hub.Instance != null && !Hub.Instance.LoadInProgress));
 				Engine.Run(0.5f);
@@ -42,7 +44,7 @@ public class HubSceneTests
 		}
 	}
 
-	static void Tap(string path)
+	internal static void Tap(string path)
 	{
 		GameObject go = GameObject.Find("/" + path);
 		Assert.True(go != null, path);
