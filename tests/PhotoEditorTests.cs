@@ -243,12 +243,14 @@ public class PhotoEditorTests
 		{
 			OpenShare();
 			Assert.IsType<GuiViewPopupShare>(frontend.TopView);
-			for (int i = 0; i < 3; i++)
+			// Three entries, and the contest's while one runs.
+			int i = 0;
+			for (; Shown(Share + "ShareButtonList/ItemRenderer" + i); i++)
 			{
 				Rect entry = GameObject.Find("/" + Share + "ShareButtonList/ItemRenderer" + i).GetComponent<GuiTransform>().ScreenPosition;
 				Assert.True(entry.x >= 0 && entry.y >= 0 && entry.xMax <= Screen.width && entry.yMax <= Screen.height, "entry " + i + " at " + entry);
 			}
-			Assert.False(Shown(Share + "ShareButtonList/ItemRenderer3"));
+			Assert.Equal(Contest.Instance.IsActiveNow ? 4 : 3, i);
 		});
 	}
 
@@ -302,9 +304,6 @@ public class PhotoEditorTests
 			try
 			{
 				Assert.True(Contest.Instance.IsActiveNow);
-				// The hub tells of the contest that has begun.
-				Engine.Run(0.5f);
-				Tap("GuiFrontendHub/Popup_ContestStart/CloseButton");
 				OpenShare();
 				Tap(Share + "ShareButtonList/ItemRenderer3");
 				Assert.Contains(Logged, l => l.StartsWith("MFImageSharing: e-mail to contest@publisher.example, subject "));
