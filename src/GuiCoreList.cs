@@ -260,6 +260,18 @@ public class GuiCoreList : GuiControl
 		return -1;
 	}
 
+	internal bool IsItemRenderer_Internal(Transform t)
+	{
+		foreach (GuiBehaviour renderer in m_Renderers)
+		{
+			if (renderer.transform == t)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
 	internal GuiBehaviour RendererAt(int index)
 	{
 		return (index >= 0 && index < m_ItemsCount) ? m_Renderers[index] : null;

@@ -611,25 +611,19 @@ public class GuiFrontend : MonoBehaviour
 		return false;
 	}
 
-	// The deepest shown, enabled control whose rect holds the point (later siblings lie on top);
-	// widgetHit tells whether the point is on any widget of the subtree. A list's items are only
-	// hit inside the list's rect.
+	// The deepest shown, enabled control whose rect holds the point (later siblings lie on top; the
+	// children of a disabled control keep their touches); widgetHit tells whether the point is on
+	// any widget of the subtree. A list's item renderers are only hit inside the list's rect.
 	private static GuiControl HitTest(Transform t, Vector2 point, ref bool widgetHit)
 	{
 		GuiControl control = t.GetComponent<GuiControl>();
-		if (control != null && !control.IsEnabled)
-		{
-			return null;
-		}
-		if (control is GuiCoreList && !control.Contains_Internal(point))
-		{
-			return null;
-		}
+		GuiCoreList list = control as GuiCoreList;
+		bool outsideList = list != null && !list.Contains_Internal(point);
 
 		for (int i = t.childCount - 1; i >= 0; --i)
 		{
 			Transform child = t.GetChild(i);
-			if (!child.gameObject.activeSelf)
+			if (!child.gameObject.activeSelf || (outsideList && list.IsItemRenderer_Internal(child)))
 			{
 				continue;
 			}
@@ -650,7 +644,7 @@ public class GuiFrontend : MonoBehaviour
 		{
 			widgetHit = true;
 		}
-		if (control != null && control.Contains_Internal(point) && control.CanHandleEvent_Internal(point))
+		if (control != null && control.IsEnabled && control.Contains_Internal(point) && control.CanHandleEvent_Internal(point))
 		{
 			widgetHit = true;
 			return control;

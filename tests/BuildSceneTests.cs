@@ -16,13 +16,13 @@ public class BuildSceneTests
 		}
 	}
 
-	static GuiFrontend Frontend
+	internal static GuiFrontend Frontend
 	{
 		get { return (GuiFrontend)UnityEngine.Object.FindObjectOfType(typeof(GuiFrontendMain)); }
 	}
 
 	// Until the kit is loaded and its first screen is up.
-	static bool Loaded()
+	internal static bool Loaded()
 	{
 		return Game.Instance != null && Game.Instance.Model != null && !Game.LoadInProgress && !Game.LoadingScreenActive
 			&& Frontend != null && Frontend.TopView is GuiMenuBox;
@@ -48,7 +48,7 @@ public class BuildSceneTests
 	}
 
 	// A tap on the widget once it shows.
-	static void Tap(string path)
+	internal static void Tap(string path)
 	{
 		Assert.True(Host.RunUntil(() => GameObject.Find("/" + path) != null, 3f), path);
 		GameObject go = GameObject.Find("/" + path);
