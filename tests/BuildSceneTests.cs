@@ -1,26 +1,12 @@
 using Server;
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The building scene (Assets/Scenes/dlc.txt) as the game loads it: the startup model set as the hub sets
 // it, driven by touches on its GUI and on the kit's box.
 public class BuildSceneTests
 {
-	static readonly List<string> Logged = new List<string>();
-
-	static void OnLog(string text, string stackTrace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error)
-		{
-			Logged.Add(type + ": " + text + "\n" + stackTrace);
-		}
-	}
-
-	internal static GuiFrontend Frontend
-	{
-		get { return (GuiFrontend)UnityEngine.Object.FindObjectOfType(typeof(GuiFrontendMain)); }
-	}
-
 	// Until the kit is loaded and its first screen is up.
 	internal static bool Loaded()
 	{
@@ -32,27 +18,9 @@ public class BuildSceneTests
 	static void LoadTutorialKit()
 	{
 		Unity.Start();
-		Logged.Clear();
 		PersistentInfo.Instance.modelInfo = PersistentInfo.Instance.tutorialModelInfo;
 		Engine.LoadScene("dlc");
 		Assert.True(Host.RunUntil(Loaded));
-	}
-
-	static void Touch(Vector2 p)
-	{
-		Engine.Touch(0, TouchPhase.Began, p.x, p.y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, p.x, p.y);
-		Engine.Frame();
-		Engine.Run(1f);
-	}
-
-	// A tap on the widget once it shows.
-	internal static void Tap(string path)
-	{
-		Assert.True(Host.RunUntil(() => GameObject.Find("/" + path) != null, 3f), path);
-		GameObject go = GameObject.Find("/" + path);
-		Touch(go.GetComponent<GuiTransform>().ScreenPosition.center);
 	}
 
 	// A touch on a 3D object of the box, through the camera that shows it.
@@ -61,20 +29,6 @@ public class BuildSceneTests
 		GameObject go = GameObject.Find(path);
 		Assert.True(go != null, path);
 		Touch(GameCamera.Instance.CurrentCamera.WorldToScreenPoint(go.GetComponent<Renderer>().bounds.center));
-	}
-
-	static void WithLog(Action test)
-	{
-		Application.logMessageReceived += OnLog;
-		try
-		{
-			test();
-			Assert.True(Logged.Count == 0, string.Join("\n", Logged));
-		}
-		finally
-		{
-			Application.logMessageReceived -= OnLog;
-		}
 	}
 
 	[Fact]
@@ -105,7 +59,6 @@ public class BuildSceneTests
 			using (GameServer.Start())
 			{
 				Unity.Start();
-				Logged.Clear();
 				Engine.LoadScene("hub");
 				Assert.True(Host.RunUntil(() => Application.loadedLevelName == "dlc" && Loaded(), 20f));
 				Engine.Run(1f);

@@ -1,58 +1,21 @@
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The example scene of the debug and test tools (Assets/Scenes/debug.txt) as the player starts it with
 // --scene debug, driven by keys and touches.
 public class DebugSceneTests
 {
-	static readonly List<string> Logged = new List<string>();
-
-	static void OnLog(string text, string stackTrace, LogType type)
-	{
-		Logged.Add(type + ": " + text);
-	}
-
 	// Runs the job on the loaded scene; nothing may log an error or exception.
 	static void WithDebugScene(Action job)
 	{
 		Unity.Start();
-		Logged.Clear();
-		Application.logMessageReceived += OnLog;
-		try
+		WithLog(() =>
 		{
 			Engine.LoadScene("debug");
 			Engine.Run(0.5f);
 			job();
-			Assert.DoesNotContain(Logged, line => line.StartsWith("Error") || line.StartsWith("Exception"));
-		}
-		finally
-		{
-			Application.logMessageReceived -= OnLog;
-		}
-	}
-
-	static void Touch(Vector2 p)
-	{
-		Engine.Touch(0, TouchPhase.Began, p.x, p.y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, p.x, p.y);
-		Engine.Frame();
-		Engine.Run(0.5f);
-	}
-
-	static void Tap(string path)
-	{
-		GameObject go = GameObject.Find("/" + path);
-		Assert.True(go != null, path);
-		Touch(go.GetComponent<GuiTransform>().ScreenPosition.center);
-	}
-
-	static void Key(KeyCode key)
-	{
-		Engine.Key(key, true);
-		Engine.Frame();
-		Engine.Key(key, false);
-		Engine.Frame();
+		});
 	}
 
 	[Fact]
@@ -89,7 +52,7 @@ public class DebugSceneTests
 			Camera camera = Camera.main;
 			// "Run offscreen benchmark": GPUBench's second IMGUI button, screen rows 434-456 from the top.
 			Touch(new Vector2(640, Screen.height - 445));
-			Assert.Contains(Logged, line => line.StartsWith("Log: Benchmark result (1280x720) : avg FPS :"));
+			Assert.Contains(Logged, line => line.StartsWith("Benchmark result (1280x720) : avg FPS :"));
 			Assert.True(Unity.Field<float>(camera.GetComponent<GPUBench>(), "BenchDuration") > 0f);
 			Assert.Null(camera.targetTexture);
 			Assert.Null(RenderTexture.active);
@@ -106,7 +69,7 @@ public class DebugSceneTests
 				Logged.Clear();
 				Tap("DebugGui/Screen_FbTest/" + button);
 				// Nobody can log in: each stops after the login, which gave the input back.
-				Assert.Equal(new[] { "Log: Facebook: init: no Facebook account on this device", "Log: Facebook: login: no Facebook account on this device" }, Logged);
+				Assert.Equal(new[] { "Facebook: init: no Facebook account on this device", "Facebook: login: no Facebook account on this device" }, Logged);
 				Assert.True(InputManager.Enabled);
 			}
 			Assert.Equal(SocialPlugin.State.FAILED, FacebookPlugin.Instance.PluginState);

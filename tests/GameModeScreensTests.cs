@@ -1,6 +1,7 @@
 using Server;
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The building scene's game mode and the screens it opens (Assets/Scenes/dlc.txt): save variants, the paint shop's
 // Assemble, the workbench's celebration buttons, the inspiration panel, the sticker shop's camera and colours, the
@@ -14,14 +15,9 @@ public class GameModeScreensTests
 		return PersistentInfo.Instance.tutorialModelInfo;
 	}
 
-	static GuiFrontend Frontend
-	{
-		get { return BuildSceneTests.Frontend; }
-	}
-
 	static void Tap(string path)
 	{
-		BuildSceneTests.Tap("GuiFrontendMain/" + path);
+		Unity.Tap("GuiFrontendMain/" + path);
 	}
 
 	// The kit in the building scene as PersistentInfo.LoadScene hands it over, for a player whose tutorial is at the

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The game classes of the kit scene through the first commit's callers: a kit loaded as Game loads it and
 // built bag by bag, the tutorial's steps, the paint shop and the photo studio.
@@ -119,16 +120,6 @@ Gui/Popup_YesNo/CloseButton : GuiButton GuiTransform
 		Assert.True(drag.BeginDrag(group, home));
 		drag.UpdateDrag(home);
 		drag.EndDrag(model.WorkGroup.empty);
-	}
-
-	// A tap at the widget's centre.
-	static void Tap(GuiBehaviour widget)
-	{
-		Rect r = widget.GuiTransform.ScreenPosition;
-		Engine.Touch(0, TouchPhase.Began, r.center.x, r.center.y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, r.center.x, r.center.y);
-		Engine.Frame();
 	}
 
 	[Fact]
@@ -263,10 +254,10 @@ Gui/Popup_YesNo/CloseButton : GuiButton GuiTransform
 		Assert.Equal("Red", PaintShop.Instance.selectedPaint.name);
 
 		// Paint all, confirmed: the built parts take the paint's colour.
-		Tap(screen.GetChild<GuiButton>("button_PaintAll"));
+		Tap(screen.GetChild<GuiButton>("button_PaintAll"), 0);
 		Engine.Run(0.5f);
 		var popup = GuiFrontendTelrotro.TopScreen();
-		Tap(popup.GetChild<GuiButton>("AcceptButton"));
+		Tap(popup.GetChild<GuiButton>("AcceptButton"), 0);
 		Engine.Run(0.5f);
 		Assert.Equal(red, arm.materials[0].color);
 		Assert.Equal(red, base_.materials[0].color);
@@ -275,7 +266,7 @@ Gui/Popup_YesNo/CloseButton : GuiButton GuiTransform
 		// Undo takes the whole paint-all back.
 		var undo = screen.GetChild<GuiButtonHidingLabel>("button_Undo");
 		Assert.True(undo.IsEnabled);
-		Tap(undo);
+		Tap(undo, 0);
 		Engine.Run(0.5f);
 		Assert.Equal(grey, arm.materials[0].color);
 		Assert.Equal(grey, base_.materials[0].color);

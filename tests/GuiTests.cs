@@ -1,6 +1,7 @@
 using Server;
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The GUI framework through the first commit's frontend (GuiFrontendTelrotro), menus (GuiMenu) and
 // popups, built from scene text and driven by Engine.Touch/Key/Frame.
@@ -67,43 +68,15 @@ Gui/Popup_YesNo/Box/CloseButton : GuiButton GuiTransform
   m_Rect = (260, 220, 200, 80)
 ";
 
-	// Errors and exceptions that the frames logged (the engine logs them and goes on).
-	public static readonly List<string> Errors = new List<string>();
-
-	static GuiTests()
-	{
-		Application.logMessageReceived += (text, stack, type) =>
-		{
-			if (type == LogType.Error || type == LogType.Exception)
-				Errors.Add(text);
-		};
-	}
-
 	static GuiFrontend Start()
 	{
 		Unity.Start();
 		InputManager.Enabled = true;
 		Log.Clear();
-		Errors.Clear();
 		var gui = Unity.Spawn(Scene)[2].GetComponent<GuiFrontend>();
 		Engine.Frame();
 		Engine.Frame();
 		return gui;
-	}
-
-	static void TouchAt(float x, float y)
-	{
-		Engine.Touch(0, TouchPhase.Began, x, y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, x, y);
-		Engine.Frame();
-	}
-
-	// A tap at the centre of the widget, in screen coordinates (y up).
-	static void Tap(GuiBehaviour widget)
-	{
-		Rect r = widget.GuiTransform.ScreenPosition;
-		TouchAt(r.center.x, r.center.y);
 	}
 
 	static void Escape(bool down)
@@ -181,14 +154,14 @@ Gui/Popup_YesNo/Box/CloseButton : GuiButton GuiTransform
 
 		// Menu_B's panel covers the left half of Menu_A's close button: an opaque menu keeps a tap
 		// on its widgets from the views below, not one beside them.
-		TouchAt(150, 720 - 140);
+		Touch(new Vector2(150, 720 - 140), 0);
 		Assert.Equal(new[] { "Screen_Hub", "Menu_A", "Menu_B" }, Stack(gui));
-		Tap(menuB.GetChild<GuiButton>("CloseButton"));
+		Tap(menuB.GetChild<GuiButton>("CloseButton"), 0);
 		Assert.Equal(new[] { "Screen_Hub", "Menu_A" }, Stack(gui));
 
 		GuiFrontendTelrotro.ShowScreen<GuiMenuSimple>();
 		Engine.Frame();
-		TouchAt(250, 720 - 140);
+		Touch(new Vector2(250, 720 - 140), 0);
 		Assert.Equal(new[] { "Screen_Hub", "Menu_B" }, Stack(gui));
 
 		// A touch that leaves the button before it lifts is no tap.
@@ -203,7 +176,7 @@ Gui/Popup_YesNo/Box/CloseButton : GuiButton GuiTransform
 		Engine.Touch(0, TouchPhase.Ended, r.center.x, r.center.y + 200);
 		Engine.Frame();
 		Assert.True(GuiFrontendTelrotro.IsStacked<LogMenu>());
-		Tap(close);
+		Tap(close, 0);
 		Engine.Frame();
 		Assert.Equal(new[] { "Screen_Hub" }, Stack(gui));
 		Assert.Same(gui.GetView<LogScreen>(), GuiFrontendTelrotro.TopScreen());
@@ -233,18 +206,18 @@ Gui/Popup_YesNo/Box/CloseButton : GuiButton GuiTransform
 		Engine.Frame();
 
 		// The dialogue is modal: a tap on the menu's close button below it does nothing.
-		Tap(menu.GetChild<GuiButton>("CloseButton"));
+		Tap(menu.GetChild<GuiButton>("CloseButton"), 0);
 		Assert.Equal(new[] { "Screen_Hub", "Menu_A", "Popup_YesNo" }, Stack(gui));
 
 		// "No" closes the dialogue only; "yes" quits.
-		Tap(yesNo.CloseButton);
+		Tap(yesNo.CloseButton, 0);
 		Assert.Equal(new[] { "Screen_Hub", "Menu_A" }, Stack(gui));
 		Assert.False(Engine.QuitRequested);
 
 		Escape(true);
 		Escape(false);
 		Engine.Frame();
-		Tap(yesNo.AcceptButton);
+		Tap(yesNo.AcceptButton, 0);
 		Assert.True(Engine.QuitRequested);
 		Assert.Equal(new[] { "Screen_Hub", "Menu_A" }, Stack(gui));
 		Assert.Empty(Errors);
@@ -264,7 +237,6 @@ Gui/Popup_YesNo/Box/CloseButton : GuiButton GuiTransform
 	public void CollectionListsFillFromTheirProvidersAndFilterOnTap()
 	{
 		Unity.Start();
-		Errors.Clear();
 		GameSave.TutorialProgress = Tutorial.E_Progress.End.ToString();
 		using (GameServer.Start())
 		{
@@ -288,18 +260,18 @@ Gui/Popup_YesNo/Box/CloseButton : GuiButton GuiTransform
 			Assert.Equal(new[] { "AlternateRotation", "DodgeViper_prefab", "Hammer" }, Kits());
 			Assert.Equal(2, Shown(pages).Length);
 			// (a list redraws at its next update)
-			Tap(renderers[1]);
+			Tap(renderers[1], 0);
 			Engine.Frame();
 			Assert.Equal(1, categories.Selection);
 			Assert.Equal(new[] { "Hammer" }, Kits());
 			Assert.Single(Shown(pages));
-			Tap(renderers[0]);
+			Tap(renderers[0], 0);
 			Engine.Frame();
 			Assert.Equal(0, categories.Selection);
 			Assert.Equal(3, Kits().Length);
 			Assert.Equal(2, Shown(pages).Length);
 
-			Tap(collection.GetChild<GuiButton>("CloseButton"));
+			Tap(collection.GetChild<GuiButton>("CloseButton"), 0);
 			Assert.Equal("Screen_Hub", GuiFrontendTelrotro.TopScreen().name);
 		}
 		Assert.Empty(Errors);

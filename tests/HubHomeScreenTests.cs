@@ -1,32 +1,11 @@
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The hub's home screen jobs beside the shop and gallery: the daily build, the contest, the gift
 // kit, the cloud progress conflict, the support e-mail and the settings (HubSceneTests' hub).
 public class HubHomeScreenTests
 {
-	static readonly List<string> Log = new List<string>();
-
-	static void OnLog(string text, string stackTrace, LogType type)
-	{
-		Log.Add(text);
-	}
-
-	// The job with the log lines it leaves.
-	static void Logging(Action job)
-	{
-		Log.Clear();
-		Application.logMessageReceived += OnLog;
-		try
-		{
-			job();
-		}
-		finally
-		{
-			Application.logMessageReceived -= OnLog;
-		}
-	}
-
 	[Fact]
 	public void DailyBuildLoadsItsKitAndTakesItApart()
 	{
@@ -36,7 +15,7 @@ public class HubHomeScreenTests
 			GuiMenuBox.gmb = null;
 			try
 			{
-				HubSceneTests.Tap("GuiFrontendHub/Screen_Hub/button_BestOfPage");
+				Tap("GuiFrontendHub/Screen_Hub/button_BestOfPage");
 				Assert.Equal(1, PlayerPrefs.GetInt("meirirenwu"));
 				Assert.True(Host.RunUntil(() => Game.Instance != null && Game.Instance.Model != null && Game.Instance.Model.hasBox));
 				Engine.Run(3f);
@@ -54,14 +33,14 @@ public class HubHomeScreenTests
 	[Fact]
 	public void ServedContestOpensItsPageAndItsStartAndEndBringTheNotices()
 	{
-		HubSceneTests.WithHub(frontend => Logging(() =>
+		HubSceneTests.WithHub(frontend =>
 		{
 			// A new start of the game: the settings come from the server, whose contest runs now.
 			CloudTests.ForgetLoadedSettings();
 			GameSettings.Load();
 			Assert.True(Host.RunUntil(() => Contest.Instance.IsActiveNow && GameObject.Find("/GuiFrontendHub/Screen_Hub/button_ContestPage") != null));
-			HubSceneTests.Tap("GuiFrontendHub/Screen_Hub/button_ContestPage");
-			Assert.Contains("Etcetera: web view opens http://localhost:8888/contest.html", Log);
+			Tap("GuiFrontendHub/Screen_Hub/button_ContestPage");
+			Assert.Contains("Etcetera: web view opens http://localhost:8888/contest.html", Logged);
 
 			SocialSettings contest = GameSettings.Social;
 			try
@@ -73,21 +52,21 @@ public class HubHomeScreenTests
 				CloudDateTime.ServerTimeReceived(DateTime.UtcNow);
 				Engine.Run(0.5f);
 				Assert.Equal("Popup_ContestStart", frontend.TopView.name);
-				Log.Clear();
-				HubSceneTests.Tap("GuiFrontendHub/Popup_ContestStart/AcceptButton");
-				Assert.Contains("Etcetera: web view opens http://localhost:8888/contest.html", Log);
+				Logged.Clear();
+				Tap("GuiFrontendHub/Popup_ContestStart/AcceptButton");
+				Assert.Contains("Etcetera: web view opens http://localhost:8888/contest.html", Logged);
 
 				CloudDateTime.ServerTimeReceived(contest.ContestEndsDate.AddMinutes(1));
 				Engine.Run(0.5f);
 				Assert.Equal("Popup_ContestEnd", frontend.TopView.name);
-				HubSceneTests.Tap("GuiFrontendHub/Popup_ContestEnd/CloseButton");
+				Tap("GuiFrontendHub/Popup_ContestEnd/CloseButton");
 				Assert.Null(GameObject.Find("/GuiFrontendHub/Screen_Hub/button_ContestPage"));
 			}
 			finally
 			{
 				CloudDateTime.ServerTimeReceived(DateTime.UtcNow);
 			}
-		}));
+		});
 	}
 
 	[Fact]
@@ -105,7 +84,7 @@ public class HubHomeScreenTests
 			// H23: back on the hub from the building scene, the gift popup; Accept spends the stars.
 			Engine.LoadScene("hub");
 			Assert.True(Host.RunUntil(() => GuiFrontendTelrotro.TopScreen() is GuiViewPopupGift));
-			HubSceneTests.Tap("GuiFrontendHub/Popup_Gift/Group/AcceptButton");
+			Tap("GuiFrontendHub/Popup_Gift/Group/AcceptButton");
 			Assert.Equal(0, GameSave.AchievedStars);
 			Assert.Equal(3, GameSave.TotalStars);
 			ProductIndexLoader.Instance.FilterItems(ProductIndexLoader.CategoryAll, E_ProductType.Model, onlyPurchased: true);
@@ -128,7 +107,7 @@ public class HubHomeScreenTests
 				// C2: a kit in expert mode on this device; another device saved two to the cloud since.
 				Assert.IsType<GuiViewPopupAppCloudSynced>(frontend.TopView);
 				Assert.Equal("Popup_AppCloudSynced", frontend.TopView.name);
-				HubSceneTests.Tap("GuiFrontendHub/Popup_AppCloudSynced/AcceptButton");
+				Tap("GuiFrontendHub/Popup_AppCloudSynced/AcceptButton");
 				Assert.Equal(2, GameSave.TotalStars);
 				Assert.Equal(new[] { "AlternateRotation", "Hammer" }, GameSave.CompletedExperdModels);
 			}
@@ -155,11 +134,11 @@ public class HubHomeScreenTests
 		HubSceneTests.WithHub(frontend => Assert.Null(GameObject.Find("/GuiFrontendHub/Screen_Hub/TopGroup/button_Support")));
 
 		// H8: a start after the online parameter hideemail came as 1.
-		HubSceneTests.WithHub(frontend => Logging(() =>
+		HubSceneTests.WithHub(frontend =>
 		{
-			HubSceneTests.Tap("GuiFrontendHub/Screen_Hub/TopGroup/button_Support");
-			Assert.Contains(Log, line => line.StartsWith("OpenURL: mailto:support@publisher.example?"));
-		}), before: () =>
+			Tap("GuiFrontendHub/Screen_Hub/TopGroup/button_Support");
+			Assert.Contains(Logged, line => line.StartsWith("OpenURL: mailto:support@publisher.example?"));
+		}, before: () =>
 		{
 			PlayerPrefs.SetInt("hideemail", 1);
 			File.WriteAllText(Path.Combine(Application.persistentDataPath, "umeng_online_config.txt"), "hideemail=1\n");
@@ -172,24 +151,15 @@ public class HubHomeScreenTests
 		HubSceneTests.WithHub(frontend =>
 		{
 			// H27: the music switched off; a touch in the frame off the controls keeps the settings.
-			HubSceneTests.Tap("GuiFrontendHub/Screen_Hub/TopGroup/button_Settings");
+			Tap("GuiFrontendHub/Screen_Hub/TopGroup/button_Settings");
 			Assert.IsType<GuiViewSettingsControls>(frontend.TopView);
 			bool music = GameSave.MusicEnabled;
-			HubSceneTests.Tap("GuiFrontendHub/Screen_SettingsControls/toggle_Music");
-			Touch(640, 300);
+			Tap("GuiFrontendHub/Screen_SettingsControls/toggle_Music");
+			Touch(new Vector2(640, 300));
 			Assert.IsType<GuiViewSettingsControls>(frontend.TopView);
-			Touch(100, 700);
+			Touch(new Vector2(100, 700));
 			Assert.IsType<GuiMenuHub>(frontend.TopView);
 			Assert.Equal(!music, GameSave.MusicEnabled);
 		});
-	}
-
-	static void Touch(float x, float y)
-	{
-		Engine.Touch(0, TouchPhase.Began, x, y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, x, y);
-		Engine.Frame();
-		Engine.Run(0.5f);
 	}
 }

@@ -2,30 +2,19 @@ using System.Text.RegularExpressions;
 using Server;
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The hub scene (Assets/Scenes/hub.txt) as the game loads it, driven by touches, and the player's
 // example script (README, .ci/run).
 public class HubSceneTests
 {
-	static readonly List<string> Logged = new List<string>();
-
-	static void OnLog(string text, string stackTrace, LogType type)
-	{
-		if (type == LogType.Exception || type == LogType.Error)
-		{
-			Logged.Add(type + ": " + text);
-		}
-	}
-
 	// Runs the job on the hub of a player whose tutorial is done (skipped through the game's own
 	// Tutorial.Skip), once its loading sequence has ended; nothing may log an error or exception.
 	// Before, if given, runs in the fresh data folder before the hub loads.
 	internal static void WithHub(Action<GuiFrontend> job, Action before = null)
 	{
 		Unity.Start();
-		Logged.Clear();
-		Application.logMessageReceived += OnLog;
-		try
+		WithLog(() =>
 		{
 			using (GameServer.Start())
 			{
@@ -36,24 +25,7 @@ public class HubSceneTests
 				Engine.Run(0.5f);
 				job((GuiFrontend)UnityEngine.Object.FindObjectOfType(typeof(GuiFrontendHub)));
 			}
-			Assert.Empty(Logged);
-		}
-		finally
-		{
-			Application.logMessageReceived -= OnLog;
-		}
-	}
-
-	internal static void Tap(string path)
-	{
-		GameObject go = GameObject.Find("/" + path);
-		Assert.True(go != null, path);
-		Vector2 p = go.GetComponent<GuiTransform>().ScreenPosition.center;
-		Engine.Touch(0, TouchPhase.Began, p.x, p.y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, p.x, p.y);
-		Engine.Frame();
-		Engine.Run(0.5f);
+		});
 	}
 
 	[Fact]
@@ -70,10 +42,7 @@ public class HubSceneTests
 			Tap("GuiFrontendHub/Screen_Hub/BottomGroup/button_Photos");
 			Assert.IsType<GuiMenuPhotoGallery>(frontend.TopView);
 			Assert.NotNull(GameObject.Find("/GuiFrontendHub/Screen_PhotoGallery/scroller_Photos/EmptyGallery"));
-			Engine.Key(KeyCode.Escape, true);
-			Engine.Frame();
-			Engine.Key(KeyCode.Escape, false);
-			Engine.Run(0.5f);
+			Key(KeyCode.Escape);
 			Assert.IsType<GuiMenuHub>(frontend.TopView);
 		});
 	}

@@ -1,5 +1,6 @@
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The input framework (InputManager) handing touches fed to the engine to the Player's controllers
 // (GuiInputController, PhotoStudioInputController, CameraInputController) and the GUI frontend's.
@@ -52,7 +53,6 @@ Gui/Screen_Hub/Button : GuiButton GuiTransform
 	{
 		Unity.Start();
 		InputManager.Enabled = true;
-		GuiTests.Errors.Clear();
 		var roots = Unity.Spawn(Scene);
 		player = roots[2].GetComponent<Player>();
 		widget = roots[3].GetComponent<Widget>();
@@ -74,21 +74,13 @@ Gui/Screen_Hub/Button : GuiButton GuiTransform
 		Engine.Frame();
 	}
 
-	static void Tap(float x, float y)
-	{
-		Engine.Touch(0, TouchPhase.Began, x, y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, x, y);
-		Engine.Frame();
-	}
-
 	[Fact]
 	public void TouchesReachThePlayersControllersUnlessAControlUsesThem()
 	{
 		Start();
 
 		// A tap on the widget presses and releases it; the release, which it does not keep, goes on.
-		Tap(200, 570);
+		Touch(new Vector2(200, 570), 0);
 		Assert.Equal((1, 1), (widget.Presses, widget.Releases));
 		Assert.Equal((0, 1), (studioStarts, studioEnds));
 
@@ -104,11 +96,11 @@ Gui/Screen_Hub/Button : GuiButton GuiTransform
 		Assert.Equal((1, 3), (studioStarts, studioEnds));
 
 		// A GUI button ahead of them all keeps its tap from the game's controllers.
-		Tap(1100, 70);
+		Touch(new Vector2(1100, 70), 0);
 		Assert.Equal((1, 3), (studioStarts, studioEnds));
-		Tap(1100, 300);
+		Touch(new Vector2(1100, 300), 0);
 		Assert.Equal((1, 4), (studioStarts, studioEnds));
-		Assert.Empty(GuiTests.Errors);
+		Assert.Empty(Errors);
 	}
 
 	[Fact]
@@ -119,19 +111,19 @@ Gui/Screen_Hub/Button : GuiButton GuiTransform
 		InputManager.Register(blocker);
 		blocker.CaptureInput = true;
 
-		Tap(200, 570);
+		Touch(new Vector2(200, 570), 0);
 		Assert.Equal(2, blocker.Events);
 		Assert.Equal((0, 0, 0), (widget.Presses, widget.Releases, studioEnds));
 
 		// Once it stops capturing, the controllers below get the touches again.
 		blocker.CaptureInput = false;
-		Tap(200, 570);
+		Touch(new Vector2(200, 570), 0);
 		Assert.Equal(2, blocker.Events);
 		Assert.Equal((1, 1, 1), (widget.Presses, widget.Releases, studioEnds));
 
 		// Nothing is delivered while input is off, nor the rest of a touch begun then.
 		InputManager.Enabled = false;
-		Tap(200, 570);
+		Touch(new Vector2(200, 570), 0);
 		Engine.Touch(0, TouchPhase.Began, 200, 570);
 		Engine.Frame();
 		InputManager.Enabled = true;
@@ -150,6 +142,6 @@ Gui/Screen_Hub/Button : GuiButton GuiTransform
 		Engine.Touch(0, TouchPhase.Ended, 600, 300);
 		Engine.Frame();
 		Assert.Equal((2, 2, 0, 1), (widget.Presses, widget.Releases, studioStarts, studioEnds));
-		Assert.Empty(GuiTests.Errors);
+		Assert.Empty(Errors);
 	}
 }

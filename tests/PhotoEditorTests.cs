@@ -2,6 +2,7 @@ using System.Reflection;
 using Server;
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The photo editor (Screen_PhotoEditor in Assets/Scenes/hub.txt and dlc.txt) on two photos of the tutorial kit,
 // saved as the photo studio saves them, driven by touches.
@@ -10,18 +11,6 @@ public class PhotoEditorTests
 	const string Kit = "DodgeViper_prefab";
 	const string InHub = "GuiFrontendHub/Screen_PhotoEditor/";
 	const string InDlc = "GuiFrontendMain/Screen_PhotoEditor/";
-
-	static readonly List<string> Logged = new List<string>();
-	static readonly List<string> Errors = new List<string>();
-
-	static void OnLog(string text, string stackTrace, LogType type)
-	{
-		Logged.Add(text);
-		if (type == LogType.Exception || type == LogType.Error)
-		{
-			Errors.Add(type + ": " + text + "\n" + stackTrace);
-		}
-	}
 
 	// Two photos with their thumbnails and meta, as PhotoStudio.SavePhoto writes them.
 	static void SaveTwoPhotos()
@@ -44,64 +33,21 @@ public class PhotoEditorTests
 		return PhotoMeta.Load(Kit).GetExistingItem(index).Guid;
 	}
 
-	static void WithLog(Action job)
-	{
-		Logged.Clear();
-		Errors.Clear();
-		Application.logMessageReceived += OnLog;
-		try
-		{
-			using (GameServer.Start())
-			{
-				job();
-			}
-			Assert.True(Errors.Count == 0, string.Join("\n", Errors));
-		}
-		finally
-		{
-			Application.logMessageReceived -= OnLog;
-		}
-	}
-
 	// The hub of a player whose tutorial is done, with the editor opened from the photo gallery.
 	static void WithHubEditor(Action<GuiFrontend> job)
 	{
-		Unity.Start();
-		SaveTwoPhotos();
-		WithLog(() =>
+		HubSceneTests.WithHub(frontend =>
 		{
-			Tutorial.Instance.Skip();
-			Engine.LoadScene("hub");
-			Assert.True(Host.RunUntil(() => Hub.Instance != null && !Hub.Instance.LoadInProgress));
-			Engine.Run(0.5f);
 			Tap("GuiFrontendHub/Screen_Hub/BottomGroup/button_Photos");
 			Tap("GuiFrontendHub/Screen_PhotoGallery/scroller_Photos/ItemRenderer0/PagePhotoGroup/PhotoGroup_0 (Instance)/Button");
-			GuiFrontend frontend = (GuiFrontend)UnityEngine.Object.FindObjectOfType(typeof(GuiFrontendHub));
 			Assert.IsType<GuiMenuPhotoEditor>(frontend.TopView);
 			job(frontend);
-		});
+		}, SaveTwoPhotos);
 	}
 
 	static bool Shown(string path)
 	{
 		return GameObject.Find("/" + path) != null;
-	}
-
-	static void Touch(string path)
-	{
-		GameObject go = GameObject.Find("/" + path);
-		Assert.True(go != null, path);
-		Vector2 p = go.GetComponent<GuiTransform>().ScreenPosition.center;
-		Engine.Touch(0, TouchPhase.Began, p.x, p.y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, p.x, p.y);
-		Engine.Frame();
-	}
-
-	static void Tap(string path)
-	{
-		Touch(path);
-		Engine.Run(0.5f);
 	}
 
 	static void OpenSecondPhoto(string editor)
@@ -120,7 +66,7 @@ public class PhotoEditorTests
 			Assert.Equal(1, strip.FirstVisible);
 
 			// A double tap on the photo shows it full screen; a tap on the full-screen photo goes back.
-			Touch(InHub + "PhotoEditor/EditedPhotoGroup/ItemRenderer1/ButtonPicture");
+			Tap(InHub + "PhotoEditor/EditedPhotoGroup/ItemRenderer1/ButtonPicture", 0);
 			Tap(InHub + "PhotoEditor/EditedPhotoGroup/ItemRenderer1/ButtonPicture");
 			Assert.True(Shown(InHub + "ButtonFullscreen"));
 			Assert.False(Shown(InHub + "HideGui"));
@@ -346,26 +292,23 @@ public class PhotoEditorTests
 		SaveTwoPhotos();
 		WithLog(() =>
 		{
+			using var server = GameServer.Start();
 			Tutorial.Instance.Skip();
 			PersistentInfo.Instance.modelInfo = PersistentInfo.Instance.tutorialModelInfo;
 			Engine.LoadScene("dlc");
 			Assert.True(Host.RunUntil(() => Game.Instance != null && Game.Instance.Model != null && !Game.LoadInProgress && !Game.LoadingScreenActive));
 			Engine.Run(1f);
-			GuiFrontend frontend = (GuiFrontend)UnityEngine.Object.FindObjectOfType(typeof(GuiFrontendMain));
-			PhotoEditor.Instance.Show(true, frontend, Game.Instance.Model.AssetBundleInfo.DisplayNameId, Kit);
+			PhotoEditor.Instance.Show(true, Frontend, Game.Instance.Model.AssetBundleInfo.DisplayNameId, Kit);
 			Engine.Run(0.5f);
 
 			OpenSecondPhoto(InDlc);
-			Touch(InDlc + "PhotoEditor/EditedPhotoGroup/ItemRenderer1/ButtonPicture");
+			Tap(InDlc + "PhotoEditor/EditedPhotoGroup/ItemRenderer1/ButtonPicture", 0);
 			Tap(InDlc + "PhotoEditor/EditedPhotoGroup/ItemRenderer1/ButtonPicture");
 			Tap(InDlc + "ButtonFullscreen");
 			Tap(InDlc + "PhotoEditor/MainButtonsGroup/button_Share");
 			Tap("GuiFrontendMain/Popup_Share/ShareButtonList/ItemRenderer2");
 			Assert.Contains(Logged, l => l.StartsWith("MFImageSharing: share chooser for "));
-			Engine.Key(KeyCode.Escape, true);
-			Engine.Frame();
-			Engine.Key(KeyCode.Escape, false);
-			Engine.Run(0.5f);
+			Key(KeyCode.Escape);
 
 			Tap(InDlc + "HideGui/CloseButton");
 			Tap(InDlc + "PhotoDirector/MainButtonsGroup/button_Manage");

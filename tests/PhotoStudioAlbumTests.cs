@@ -1,15 +1,11 @@
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // PH3: the photo studio's background from the device's album (the Etcetera stand-in hands over the picture
 // that the player's `album` command or the test names), in the building scene (Assets/Scenes/dlc.txt).
 public class PhotoStudioAlbumTests
 {
-	static GuiFrontend Frontend
-	{
-		get { return (GuiFrontend)UnityEngine.Object.FindObjectOfType(typeof(GuiFrontendMain)); }
-	}
-
 	// The tutorial kit in the photo studio, opened from game mode, of a player whose tutorial is done.
 	static void OpenPhotoStudio()
 	{
@@ -23,15 +19,6 @@ public class PhotoStudioAlbumTests
 		Game.Instance.OpenPhotoStudio();
 		Engine.Run(1f);
 		Assert.IsType<GuiMenuPhotoStudio>(Frontend.TopView);
-	}
-
-	static void Touch(Vector2 p)
-	{
-		Engine.Touch(0, TouchPhase.Began, p.x, p.y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, p.x, p.y);
-		Engine.Frame();
-		Engine.Run(1f);
 	}
 
 	// A picture of that size in the album: blue, with green bands of a tenth of its height at top and bottom.
@@ -82,7 +69,7 @@ public class PhotoStudioAlbumTests
 
 		int saved = 0;
 		PhotoStudio.Instance.SavedPhoto += () => saved++;
-		Touch(GameObject.Find("/GuiFrontendMain/Screen_PhotoStudio/button_Shoot").GetComponent<GuiTransform>().ScreenPosition.center);
+		Tap("GuiFrontendMain/Screen_PhotoStudio/button_Shoot");
 		Assert.True(Host.RunUntil(() => saved == 1, 3f));
 		Assert.Equal(1, PhotoMeta.Load("DodgeViper_prefab").ItemsCount());
 	}

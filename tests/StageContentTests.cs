@@ -2,51 +2,19 @@ using com.dalbetra.game;
 using Server;
 using UnityEngine;
 using Xunit;
+using static Unity;
 
 // The building scene's stages with the served content: the locked paint and sticker sets of the paint and sticker
 // shops and their purchase, the photo studio's backgrounds and camera presets. A player past the tutorial builds the
 // current kit from the hub, as the player's start does.
 public class StageContentTests
 {
-	static readonly List<string> Logged = new List<string>();
-
-	static void OnLog(string text, string stackTrace, LogType type)
-	{
-		if (type != LogType.Log)
-		{
-			Logged.Add(type + ": " + text + "\n" + stackTrace);
-		}
-	}
-
-	static GuiFrontend Frontend
-	{
-		get { return (GuiFrontend)UnityEngine.Object.FindObjectOfType(typeof(GuiFrontendMain)); }
-	}
-
-	static void Touch(Vector2 p)
-	{
-		Engine.Touch(0, TouchPhase.Began, p.x, p.y);
-		Engine.Frame();
-		Engine.Touch(0, TouchPhase.Ended, p.x, p.y);
-		Engine.Frame();
-		Engine.Run(1f);
-	}
-
-	// A tap on the widget once it shows.
-	static void Tap(string path)
-	{
-		Assert.True(Host.RunUntil(() => GameObject.Find("/" + path) != null, 3f), path);
-		Touch(GameObject.Find("/" + path).GetComponent<GuiTransform>().ScreenPosition.center);
-	}
-
 	// The job in game mode of the current kit, its box opened and its assembly started; nothing may log a warning, an
 	// error or an exception.
 	static void InGameMode(Action job, bool assembled = false)
 	{
 		Unity.Start();
-		Logged.Clear();
-		Application.logMessageReceived += OnLog;
-		try
+		WithLog(() =>
 		{
 			using (GameServer.Start())
 			{
@@ -78,12 +46,7 @@ public class StageContentTests
 				Assert.IsType<GuiMenuGameMode>(Frontend.TopView);
 				job();
 			}
-			Assert.True(Logged.Count == 0, string.Join("\n", Logged));
-		}
-		finally
-		{
-			Application.logMessageReceived -= OnLog;
-		}
+		}, warnings: true);
 	}
 
 	static string[] Names(Category[] categories)

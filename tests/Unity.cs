@@ -4,10 +4,29 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Starts the engine stand-in for a test: a fresh data folder, the project's Assets, objects from scene text.
+// Starts the engine stand-in for a test: a fresh data folder, the project's Assets, objects from scene text; feeds it
+// touches and keys, and keeps what it logs.
 static class Unity
 {
 	public static readonly string Root = FindRoot();
+
+	// What the engine logged since Start: the text of each line; the errors and exceptions, and the warnings (and
+	// failed asserts), with their stacks.
+	public static readonly List<string> Logged = new List<string>();
+	public static readonly List<string> Errors = new List<string>();
+	public static readonly List<string> Warnings = new List<string>();
+
+	static Unity()
+	{
+		Application.logMessageReceived += (text, stackTrace, type) =>
+		{
+			Logged.Add(text);
+			if (type == LogType.Error || type == LogType.Exception)
+				Errors.Add(type + ": " + text + "\n" + stackTrace);
+			else if (type != LogType.Log)
+				Warnings.Add(type + ": " + text + "\n" + stackTrace);
+		};
+	}
 
 	static string FindRoot()
 	{
@@ -30,7 +49,57 @@ static class Unity
 		foreach (string file in Directory.GetFiles(Path.Combine(Root, "Assets", "Settings")))
 			File.Copy(file, Path.Combine(data, "Settings", Path.GetFileName(file)));
 		Engine.Start(Root, data);
+		Logged.Clear();
+		Errors.Clear();
+		Warnings.Clear();
 		return data;
+	}
+
+	// The job; it may log no error or exception (with warnings, no warning either).
+	public static void WithLog(Action job, bool warnings = false)
+	{
+		job();
+		List<string> failed = warnings ? Errors.Concat(Warnings).ToList() : Errors;
+		Assert.True(failed.Count == 0, string.Join("\n", failed));
+	}
+
+	// The building scene's frontend.
+	public static GuiFrontend Frontend
+	{
+		get { return (GuiFrontend)UnityEngine.Object.FindObjectOfType(typeof(GuiFrontendMain)); }
+	}
+
+	// A touch at the screen point (y up) or the widget's centre: down in one frame, up in the next, then the frames of
+	// that many seconds.
+	public static void Touch(Vector2 p, float seconds = 1f)
+	{
+		Engine.Touch(0, TouchPhase.Began, p.x, p.y);
+		Engine.Frame();
+		Engine.Touch(0, TouchPhase.Ended, p.x, p.y);
+		Engine.Frame();
+		Engine.Run(seconds);
+	}
+
+	public static void Tap(GuiBehaviour widget, float seconds = 1f)
+	{
+		Touch(widget.GuiTransform.ScreenPosition.center, seconds);
+	}
+
+	// A touch on the widget at the object path once it shows (within 3 s).
+	public static void Tap(string path, float seconds = 1f)
+	{
+		Assert.True(Host.RunUntil(() => GameObject.Find("/" + path) != null, 3f), path);
+		Touch(GameObject.Find("/" + path).GetComponent<GuiTransform>().ScreenPosition.center, seconds);
+	}
+
+	// A key pressed in one frame and let go in the next, then the frames of that many seconds.
+	public static void Key(KeyCode key, float seconds = 1f)
+	{
+		Engine.Key(key, true);
+		Engine.Frame();
+		Engine.Key(key, false);
+		Engine.Frame();
+		Engine.Run(seconds);
 	}
 
 	// The roots of scene text, live in the scene (Awake and OnEnable have run; Start comes with the next frame).
