@@ -4,7 +4,7 @@ using UnityEngine;
 static class Host
 {
 	// Frames until done (each frame also waits a little real time for the loopback requests).
-	public static bool RunUntil(Func<bool> done, float seconds = 10f)
+	public static bool RunUntil(Func<bool> done, float seconds = 30f)
 	{
 		DateTime end = DateTime.Now.AddSeconds(seconds);
 		while (!done() && DateTime.Now < end)

@@ -93,18 +93,19 @@ namespace Server
 				{
 					SendFile(context.Request.Url.AbsolutePath, response);
 				}
+				response.Close();
 			}
 			catch (Exception e) when (m_Listener.IsListening)
 			{
+				// The answer may have begun (its headers sent) when the client went: the connection is dropped.
 				Console.Error.WriteLine("GameServer: " + context.Request.Url + ": " + e);
-				response.StatusCode = 500;
+				response.Abort();
 			}
 			catch (Exception)
 			{
 				// stopped while answering: the connection is gone
 				return;
 			}
-			response.Close();
 		}
 
 		void SendFile(string urlPath, HttpListenerResponse response)
