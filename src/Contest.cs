@@ -34,7 +34,7 @@ public sealed class Contest : SingletonMonoBehaviourPersistent<Contest>
 		DateTime now = CloudDateTime.UtcNow;
 		SocialSettings social = GameSettings.Social;
 		Action changed = null;
-		if (m_LastCheck < social.ContestStartsDate && social.ContestStartsDate <= now && now < social.ContestEndsDate)
+		if (m_LastCheck < social.ContestStartsDate && IsActiveNow)
 		{
 			changed = ContestStarted;
 		}

@@ -262,14 +262,7 @@ public class GuiCoreList : GuiControl
 
 	internal bool IsItemRenderer_Internal(Transform t)
 	{
-		foreach (GuiBehaviour renderer in m_Renderers)
-		{
-			if (renderer.transform == t)
-			{
-				return true;
-			}
-		}
-		return false;
+		return m_Renderers.Exists(renderer => renderer.transform == t);
 	}
 
 	internal GuiBehaviour RendererAt(int index)
