@@ -74,8 +74,10 @@ public class HubHomeScreenTests
 	{
 		HubSceneTests.WithHub(frontend =>
 		{
-			// Three kits finished in expert mode, as the workbench counts each: the third star picks
-			// the catalogue's gift kit.
+			// Three kits finished in expert mode in the building scene, as the workbench counts each:
+			// the third star picks the catalogue's gift kit (the hub left has no handler on the index).
+			Hub.Instance.TryToBuildModel("AlternateRotation");
+			Assert.True(Host.RunUntil(() => Game.Instance != null && Game.Instance.Model != null));
 			VoucherManager.Instance.UpdateVouchers("Hammer");
 			VoucherManager.Instance.UpdateVouchers("DodgeViper_prefab");
 			VoucherManager.Instance.UpdateVouchers("AlternateRotation");
