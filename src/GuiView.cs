@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 // A screen or popup: a child object of a GuiFrontend, pushed on and popped off its stack. The
@@ -82,6 +83,18 @@ public class GuiView : MonoBehaviour
 		{
 			m_Frontend.PopView(this, force);
 		}
+	}
+
+	// A view that is not shown has its object inactive, where Unity starts no coroutine; one that it
+	// starts then (the workbench's celebration of a kit that the paint shop's Assemble completes)
+	// runs on its frontend.
+	public new Coroutine StartCoroutine(IEnumerator routine)
+	{
+		if (gameObject.activeInHierarchy || m_Frontend == null)
+		{
+			return base.StartCoroutine(routine);
+		}
+		return m_Frontend.StartCoroutine(routine);
 	}
 
 	public T GetChild<T>(string path, bool recursive = true, bool includeInvisible = true) where T : GuiBehaviour

@@ -115,10 +115,13 @@ public class GameModeScreensTests
 		Tap("Screen_Workbench/CloseButton");
 		Tap("Screen_GameMode/button_PaintShop");
 
-		// PS6: the kit's bag is not built yet, so Assemble is enabled, and builds it. (Its celebration would come from
-		// the workbench, which is closed: the engine starts no coroutine on an inactive object.)
+		// PS6: the kit's bag is not built yet, so Assemble is enabled, and builds it; the workbench, closed, brings its
+		// celebration, whose close brings game mode.
 		Tap("Screen_PaintShop/button_Assemble");
 		Assert.True(model.completed);
+		CloseCelebration("Screen_CelebrationFinishedModel");
+		Assert.IsType<GuiMenuGameMode>(Frontend.TopView);
+		Assert.False(model.celebrationShouldBeOpened);
 	}
 
 	[Fact]
