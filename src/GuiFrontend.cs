@@ -371,13 +371,9 @@ public class GuiFrontend : MonoBehaviour
 		}
 		m_Initialized = false;
 		InputManager.Unregister(m_Input);
-		// The views still open close with their frontend, so that their handlers leave the objects that stay.
+		// The views still open close with their frontend, so that their OnClosed handlers leave the objects that stay.
 		for (int i = m_Stack.Count - 1; i >= 0; --i)
 		{
-			if (m_Stack[i].IsVisible)
-			{
-				m_Stack[i].Hide_Internal();
-			}
 			m_Stack[i].Close_Internal();
 		}
 		m_Stack.Clear();

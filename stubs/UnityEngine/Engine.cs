@@ -249,11 +249,14 @@ namespace UnityEngine {
 			}
 		}
 
+		// The transforms go last: the OnDestroy messages still find their way through the hierarchy.
 		static void DestroyTree(GameObject go) {
 			foreach (Component c in go.m_Components.ToArray())
-				DestroyComponent(c);
+				if (!(c is Transform))
+					DestroyComponent(c);
 			foreach (Transform child in go.transform.m_Children.ToArray())
 				DestroyTree(child.m_GameObject);
+			DestroyComponent(go.transform);
 			go.m_Destroyed = true;
 			s_Objects.Remove(go);
 		}
