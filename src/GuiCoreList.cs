@@ -103,7 +103,7 @@ public class GuiCoreList : GuiControl
 	public void Invalidate()
 	{
 		m_RebuildPending = true;
-		if (gameObject.activeInHierarchy)
+		if (gameObject.activeInHierarchy && (View == null || View.IsVisible))
 		{
 			Resize();
 		}

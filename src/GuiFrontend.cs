@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // Holds a stack of views: its views are its child objects that carry a GuiView. At Start it
-// initializes them (hidden), then itself, then shows itself (OnShow) and pushes the views that the
-// scene names to start with (the game's frontends push theirs themselves). It takes the input through
-// an InputController registered with InputManager: a touch goes to the control under it in the
-// top view and to the controls above that one, then down the stack as each view's InputOpacity
-// allows; the control that gets a touch's begin gets the rest of that touch. Escape goes to the
-// top view's OnEscape, other keys to the control touched last.
+// initializes them (hidden from its first update on), then itself, then shows itself (OnShow) and
+// pushes the views that the scene names to start with (the game's frontends push theirs
+// themselves). It takes the input through an InputController registered with InputManager: a touch
+// goes to the control under it in the top view and to the controls above that one, then down the
+// stack as each view's InputOpacity allows; the control that gets a touch's begin gets the rest of
+// that touch. Escape goes to the top view's OnEscape, other keys to the control touched last.
 public class GuiFrontend : MonoBehaviour
 {
 	private const int MAX_STATE_PASSES = 32;
@@ -322,15 +322,6 @@ public class GuiFrontend : MonoBehaviour
 		{
 			PushView(view);
 		}
-		// The views hidden at their initialization get their Start now, as the scene's other objects
-		// do, and are hidden again at the first update.
-		foreach (GuiView view in m_Views)
-		{
-			if (!view.IsVisible)
-			{
-				view.gameObject.SetActive(true);
-			}
-		}
 	}
 
 	private void Update()
@@ -339,6 +330,8 @@ public class GuiFrontend : MonoBehaviour
 		{
 			return;
 		}
+		// The views that are not shown stay as the scene woke them until the first update, so that
+		// they get their Start as the scene's other objects do; then they are hidden.
 		if (!m_ViewsHidden)
 		{
 			m_ViewsHidden = true;

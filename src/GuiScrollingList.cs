@@ -2,8 +2,8 @@ using System;
 using UnityEngine;
 
 // A list whose items scroll along it under a dragging finger. A draggable item dragged across the
-// list raises ItemDragging for each move and ItemDragged when the finger lifts, instead of
-// scrolling.
+// list, or out of its side, raises ItemDragging for each move and ItemDragged when the finger
+// lifts, instead of scrolling.
 public class GuiScrollingList : GuiCoreList
 {
 	// How far a finger moves before it counts as scrolling or dragging, in canvas units.
@@ -180,13 +180,14 @@ public class GuiScrollingList : GuiCoreList
 
 	private void Move(Vector2 point)
 	{
+		GuiListDraggableItemRenderer item = RendererAt(PressedIndex) as GuiListDraggableItemRenderer;
+		bool draggable = item != null && item.IsDraggable;
 		if (!m_Decided && Vector2.Distance(point, m_StartPoint) > DRAG_THRESHOLD)
 		{
 			m_Decided = true;
 			Vector2 moved = point - m_StartPoint;
 			bool across = IsHorizontal ? Mathf.Abs(moved.y) > Mathf.Abs(moved.x) : Mathf.Abs(moved.x) > Mathf.Abs(moved.y);
-			GuiListDraggableItemRenderer item = RendererAt(PressedIndex) as GuiListDraggableItemRenderer;
-			if (across && item != null && item.IsDraggable)
+			if (across && draggable)
 			{
 				m_IsDraggingItem = true;
 			}
@@ -194,6 +195,13 @@ public class GuiScrollingList : GuiCoreList
 			{
 				m_IsDragging = true;
 			}
+		}
+		// A finger that scrolled the list and leaves it across its side drags the item it pressed.
+		Rect rect = GuiTransform.Position;
+		if (m_IsDragging && draggable && (IsHorizontal ? point.y < rect.yMin || point.y > rect.yMax : point.x < rect.xMin || point.x > rect.xMax))
+		{
+			m_IsDragging = false;
+			m_IsDraggingItem = true;
 		}
 
 		if (m_IsDraggingItem)

@@ -167,7 +167,6 @@ public class GuiView : MonoBehaviour
 	internal void Initialize_Internal(GuiFrontend frontend)
 	{
 		m_Frontend = frontend;
-		gameObject.SetActive(false);
 		m_Initialized = true;
 		GuiBehaviour root = Root;
 		GuiBehaviour.InitializeTree(root.transform);

@@ -19,6 +19,10 @@ public static class JsonHelpers
         JsonMapper.RegisterExporter<E_Difficulty>(ExportEnum);
         JsonMapper.RegisterExporter<E_ProductType>(ExportEnum);
         JsonMapper.RegisterExporter<E_CameraAlign>(ExportEnum);
+        // And they are read back from their names.
+        JsonMapper.RegisterImporter<string, E_Difficulty>(ImportEnum<E_Difficulty>);
+        JsonMapper.RegisterImporter<string, E_ProductType>(ImportEnum<E_ProductType>);
+        JsonMapper.RegisterImporter<string, E_CameraAlign>(ImportEnum<E_CameraAlign>);
     }
 
     private static void ExportRect(Rect rect, JsonWriter writer)
@@ -76,5 +80,10 @@ public static class JsonHelpers
         // Writes the member name, not its number. Enum.GetName returns null when the value has no
         // named member.
         writer.Write(Enum.GetName(type, someEnum));
+    }
+
+    private static T ImportEnum<T>(string name) where T : struct
+    {
+        return (T)Enum.Parse(typeof(T), name);
     }
 }

@@ -98,7 +98,7 @@ public class BuildSceneTests
 	}
 
 	// A gesture of one or two fingers: their points frame by frame, down at the first, up at the last.
-	static void Gesture(Vector2[] finger0, Vector2[] finger1 = null)
+	internal static void Gesture(Vector2[] finger0, Vector2[] finger1 = null)
 	{
 		for (int i = 0; i < finger0.Length; i++)
 		{
@@ -110,7 +110,7 @@ public class BuildSceneTests
 		}
 	}
 
-	static Vector2[] Line(Vector2 from, Vector2 to, int steps = 8)
+	internal static Vector2[] Line(Vector2 from, Vector2 to, int steps = 8)
 	{
 		return Enumerable.Range(0, steps + 1).Select(i => from + (to - from) * (i / (float)steps)).ToArray();
 	}

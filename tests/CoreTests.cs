@@ -20,7 +20,7 @@ public class CoreTests
 		Assert.DoesNotContain("Ada", file);
 
 		// A restart on the same device reads everything back.
-		Engine.Start(Unity.Root, data);
+		Unity.Restart(Unity.Root, data);
 		prefs = new PlayerPrefsCrypto();
 		Assert.True(prefs.HasKey("Coins"));
 		Assert.Equal(42, prefs.GetInt("Coins"));
@@ -36,7 +36,7 @@ public class CoreTests
 		// The same file on another device (another ID) finds nothing.
 		string other = Unity.Start();
 		File.Copy(Path.Combine(data, "PlayerPrefs.json"), Path.Combine(other, "PlayerPrefs.json"));
-		Engine.Start(Unity.Root, other);
+		Unity.Restart(Unity.Root, other);
 		Assert.False(new PlayerPrefsCrypto().HasKey("Name"));
 	}
 

@@ -19,11 +19,11 @@ public class DebugSceneTests
 	}
 
 	[Fact]
-	public void SceneStartsItsToolsAndTheCounterAndAdButtonHideTheirParents()
+	public void SceneStartsItsToolsTheCounterShowsTheFrameRateAndTheAdButtonHidesItsParent()
 	{
 		WithDebugScene(() =>
 		{
-			Assert.Null(GameObject.Find("/Fps"));
+			Assert.Equal("30.0", GameObject.Find("/FpsCounter").GetComponent<GuiText>().Text);
 			Assert.Null(GameObject.Find("/DebugGui/Debug_Tools/Ads"));
 			Assert.NotNull(GameObject.Find("/DebugGui/Screen_FbTest/button_FriendList"));
 			Assert.NotNull(GameObject.Find("/DebugGui/Debug_Tools/button_Analyze"));

@@ -39,7 +39,7 @@ Menu : ChooseModel
 		Directory.CreateDirectory(Path.Combine(root, "Assets", "Scenes"));
 		for (int i = 0; i < scenes.Length; i += 2)
 			File.WriteAllText(Path.Combine(root, "Assets", "Scenes", scenes[i] + ".txt"), scenes[i + 1]);
-		Engine.Start(root, Path.Combine(root, "data"));
+		Unity.Restart(root, Path.Combine(root, "data"));
 	}
 
 	[Fact]

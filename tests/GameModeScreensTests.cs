@@ -70,6 +70,12 @@ public class GameModeScreensTests
 		return model;
 	}
 
+	// A finger along the points, its last move onto the last one, where it lifts.
+	static void Drag(IEnumerable<Vector2> points)
+	{
+		BuildSceneTests.Gesture(points.Append(points.Last()).ToArray());
+	}
+
 	[Fact]
 	public void EmptySlotDuplicateMakesASecondVariantAndSwitchesToIt()
 	{
@@ -197,6 +203,48 @@ public class GameModeScreensTests
 		Assert.Equal(1080f, colours.GuiTransform.Position.x);
 		Tap("Screen_StickerShop/scroller_PaintsInventory/toggle_Show");
 		Assert.Equal(1280f, colours.GuiTransform.Position.x);
+	}
+
+	[Fact]
+	public void StickerShopKeepsATappedAndADraggedStickerThroughAReloadAndClearRemovesThem()
+	{
+		Model model = FinishedTutorialKit();
+		Tap("Screen_GameMode/button_StickerShop");
+		const string shop = "Screen_StickerShop/";
+		const string apply = shop + "group_Gizmo/group_Inner/group_Bottom/button_Apply";
+		GuiStickerGizmo gizmo = Frontend.GetView<GuiMenuStickerShop>().GetComponentInChildren<GuiStickerGizmo>(true);
+
+		// SS1: a tapped sticker shows its gizmo; Apply keeps it.
+		Tap(shop + "scroller_Stickers/ItemRenderer0");
+		Assert.True(gizmo.IsVisible);
+		Tap(apply);
+
+		// The next one, pulled along the sticker column and then out of it onto the kit in the middle of the screen, stays.
+		Vector2 star = GameObject.Find("/GuiFrontendMain/" + shop + "scroller_Stickers/ItemRenderer1").GetComponent<GuiTransform>().ScreenPosition.center;
+		Drag(new[] { star, star + new Vector2(0, 20) }.Concat(BuildSceneTests.Line(star + new Vector2(0, 40), new Vector2(640, 360))));
+		Engine.Run(1f);
+		Assert.True(gizmo.IsVisible);
+
+		// Its gizmo follows a finger across the kit; its handle pulled outward makes the sticker larger.
+		Vector2 centre = gizmo.GuiTransform.ScreenPosition.center;
+		Drag(BuildSceneTests.Line(centre, centre - new Vector2(0, 60)));
+		Assert.Equal(centre - new Vector2(0, 60), gizmo.GuiTransform.ScreenPosition.center);
+		Vector2 handle = gizmo.GetChild<GuiButton>("group_Inner/button_RotateScale").GuiTransform.ScreenPosition.center;
+		Drag(BuildSceneTests.Line(handle, handle + new Vector2(30, 30)));
+		Tap(apply);
+		Tap(shop + "CloseButton");
+
+		// G1: game mode saved the kit; loaded again, it has both stickers.
+		model = LoadKit(TutorialKit);
+		Assert.IsType<GuiMenuGameMode>(Frontend.TopView);
+		Assert.Equal(new[] { "Circle", "Star" }, model.Stickers.Select(s => s.StickerName));
+		Assert.True(model.Stickers[1].Projector.Size > 1.2f);
+
+		// SS3: Clear, accepted, takes them off.
+		Tap("Screen_GameMode/button_StickerShop");
+		Tap(shop + "button_Clear");
+		Tap("Popup_DisassemblyYesNo/AcceptButton");
+		Assert.Empty(model.Stickers);
 	}
 
 	[Fact]

@@ -89,7 +89,7 @@ Gui/Popup_YesNo/CloseButton : GuiButton GuiTransform
 		if (data == null)
 			data = Unity.Start();
 		else
-			Engine.Start(Unity.Root, data);
+			Unity.Restart(Unity.Root, data);
 		GameSave.TutorialProgress = tutorial.ToString();
 		PersistentInfo.Instance.modelInfo = kit != null ? kit() : PersistentInfo.Instance.tutorialModelInfo;
 		foreach (var root in Unity.Spawn(scene))
@@ -223,7 +223,7 @@ Gui/Popup_YesNo/CloseButton : GuiButton GuiTransform
 		Assert.True(tutorial.progress == Tutorial.E_Progress.MoveBag && tutorial.progress < Tutorial.E_Progress.FirstPartInserted);
 
 		// The step is kept for the next session under whichever of its names.
-		Engine.Start(Unity.Root, data);
+		Unity.Restart(Unity.Root, data);
 		tutorial = Tutorial.Instance;
 		Assert.Equal(Tutorial.E_Progress.OpenManual, tutorial.progress);
 

@@ -39,20 +39,25 @@ static class Unity
 	// A fresh engine with an empty data folder; returns the folder.
 	public static string Start()
 	{
-		// Engine.Start destroys without messages; a frontend's views leave the game's static events
-		// (DlcManager's downloads...) only when it is destroyed for real.
-		foreach (var frontend in UnityEngine.Object.FindObjectsOfType(typeof(GuiFrontend)))
-			UnityEngine.Object.DestroyImmediate(((Component)frontend).gameObject);
 		string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		// The settings that ship with the game, as the player installs them on a first start.
 		Directory.CreateDirectory(Path.Combine(data, "Settings"));
 		foreach (string file in Directory.GetFiles(Path.Combine(Root, "Assets", "Settings")))
 			File.Copy(file, Path.Combine(data, "Settings", Path.GetFileName(file)));
-		Engine.Start(Root, data);
+		Restart(Root, data);
 		Logged.Clear();
 		Errors.Clear();
 		Warnings.Clear();
 		return data;
+	}
+
+	// Engine.Start on that project and data folder. Engine.Start destroys without messages; a frontend's views leave the
+	// game's static events (DlcManager's downloads...) only when it is destroyed for real.
+	public static void Restart(string root, string data)
+	{
+		foreach (var frontend in UnityEngine.Object.FindObjectsOfType(typeof(GuiFrontend)))
+			UnityEngine.Object.DestroyImmediate(((Component)frontend).gameObject);
+		Engine.Start(root, data);
 	}
 
 	// The job; it may log no error or exception (with warnings, no warning either).

@@ -8,10 +8,11 @@
 //
 // A line sets a serialized field of the object's components (the listed ones first, then the others and the
 // Transform's m_LocalPosition, m_LocalRotation, m_LocalScale); on the engine's components also a public property.
-// Values: numbers, true/false, "text", (x, y[, z[, w]]) (a constructor of that many floats: vectors, quaternions,
-// rects), #rrggbb[aa] (Color, Color32), an object path (its GameObject, Transform or component of the field's type),
-// @path (Resources.Load), [a, b] (arrays, List<T>), {Field = value, ...} (a new [Serializable] object), enum names
-// (A|B for flags). A value may go on over the next lines while a bracket is open.
+// Values: numbers, true/false, "text" (for a Shader: the shader of that name), (x, y[, z[, w]]) (a constructor of
+// that many floats: vectors, quaternions, rects), #rrggbb[aa] (Color, Color32), an object path (its GameObject,
+// Transform or component of the field's type), @path (Resources.Load), [a, b] (arrays, List<T>), {Field = value, ...}
+// (a new [Serializable] object), enum names (A|B for flags). A value may go on over the next lines while a bracket
+// is open.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -371,7 +372,7 @@ namespace UnityEngine {
 				SkipSpaces();
 				char c = m_Pos < m_Text.Length ? m_Text[m_Pos] : '\0';
 				if (c == '"')
-					return Quoted();
+					return type == typeof(Shader) ? Shader.Find(Quoted()) : (object)Quoted();
 				if (c == '[')
 					return List(type);
 				if (c == '{')
