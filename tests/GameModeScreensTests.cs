@@ -4,8 +4,8 @@ using Xunit;
 using static Unity;
 
 // The building scene's game mode and the screens it opens (Assets/Scenes/dlc.txt): save variants, the paint shop's
-// Assemble, the workbench's celebration buttons, the inspiration panel, the sticker shop's camera and colours, the
-// tutorial's end. Driven by taps through BuildSceneTests' helpers.
+// Assemble, the workbench's celebration buttons, the inspiration panel, the sticker shop's camera, colours and
+// stickers, the tutorial's end. Driven by taps and drags through BuildSceneTests' helpers.
 public class GameModeScreensTests
 {
 	const string Tutorial_Kit = "DodgeViper_prefab";
