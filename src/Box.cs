@@ -807,6 +807,7 @@ public class Box : MonoBehaviour
     private void InitBags(Transform bagsRoot)
     {
         if (m_BagCases == null || m_BagCases.Length == 0) {
+            m_Bags = new List<Bag>();
             return;
         }
         //get sub bags gameobjects and make them list instead of array so they support Remove
