@@ -141,7 +141,7 @@ public sealed class BoxArtLoader : SingletonMonoBehaviourPersistent< BoxArtLoade
 	
 		// Pending downloads that complete later find no entry, and their textures are destroyed.
 		Interrupt();
-        for ( int i = 0; i < m_cache.Count; i++ )
+        for ( int i = m_cache.Count - 1; i >= 0; i-- )
             DeleteBoxArt( m_cache[ i ], true );
         m_cache.Clear();
         // Failed URLs may be tried again after a release.
