@@ -211,7 +211,7 @@ public class CrossSection : MonoBehaviour
         }
         for (int i=0; i<materialGroup.m_Materials.Count; i++) {
             for (int j=0; j<MaterialsToHide.Count; j++) {
-                if (materialGroup.m_Materials[i].name == MaterialsToHide[j].name) {
+                if (MaterialsToHide[j] && materialGroup.m_Materials[i].name == MaterialsToHide[j].name) {
                     for (int k=0; k<MaterialReferences[j].Count; k++) {
                         // The material that was painted directly is skipped; the paint is copied
                         // onto every other instance of the same hidden material.
