@@ -40,6 +40,10 @@ public class DisableBasedOnPerformance: MonoBehaviour
 		// Applied before registering. The instance joins the list even if this call deactivates
 		// it, so a later grade change can reactivate it.
 		ApplyPerformance(DeviceInfo.PerformanceGrade);
+		if (Objects == null)
+		{
+			Objects = new List<DisableBasedOnPerformance>(30);
+		}
 		Objects.Add(this);
 	}
 
