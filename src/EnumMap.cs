@@ -66,7 +66,7 @@ public class EnumMap<EnumType,ValueType>
 
         for (int i = 0; i < values.Length; i++)
         {
-            int val = (int)values.GetValue(i);
+            int val = ToIndex(values.GetValue(i));
             if (min > val)
                 min = val;
             if (max < val)
@@ -87,7 +87,7 @@ public class EnumMap<EnumType,ValueType>
         for (int i = 0; i < values.Length; i++)
         {
             var val = (EnumType)values.GetValue(i);
-            var idx = (int)(object)val - m_BaseIndex;
+            var idx = ToIndex(val) - m_BaseIndex;
             m_Data[idx].m_Key = val;
             m_Data[idx].m_Next = -1;
         }
@@ -133,7 +133,7 @@ public class EnumMap<EnumType,ValueType>
     /// </summary>
     public void Set(EnumType key, ValueType val)
     {
-        var idx = (int)(object)key - m_BaseIndex;
+        var idx = ToIndex(key) - m_BaseIndex;
         // Keys outside min..max fail on the array index itself. Non-member keys inside the range
         // are caught by the INVALID_SENTRY check.
         if (m_Data[idx].m_Next != INVALID_SENTRY)
@@ -180,7 +180,7 @@ public class EnumMap<EnumType,ValueType>
     {
         // An unused valid key returns default(ValueType), which it holds after construction, Clear
         // or Remove.
-        var idx = (int)(object)key - m_BaseIndex;
+        var idx = ToIndex(key) - m_BaseIndex;
         if (m_Data[idx].m_Next == INVALID_SENTRY)
             throw new IndexOutOfRangeException(String.Format("Key '{0}' is invalid!", key));
 
@@ -189,7 +189,7 @@ public class EnumMap<EnumType,ValueType>
 
     public void Remove(EnumType key)
     {
-        var idx = (int)(object)key - m_BaseIndex;
+        var idx = ToIndex(key) - m_BaseIndex;
         // Unused keys, and non-member keys inside the range, are ignored here without an
         // exception.
         if (m_Data[idx].m_Next > 0)
@@ -233,4 +233,12 @@ public class EnumMap<EnumType,ValueType>
     /// without extra setup.
     /// </summary>
     const int INVALID_SENTRY = 0;
+
+    /// <summary>
+    /// Converts a boxed enum value of any supported underlying type to an int.
+    /// </summary>
+    private static int ToIndex(object value)
+    {
+        return unchecked((int)Convert.ToInt64(value));
+    }
 }
