@@ -65,8 +65,11 @@ public class GPUPerfDetection
             GL.End();
 		}
 		GL.PopMatrix();
+		var readback = new Texture2D(1, 1, TextureFormat.RGB24, false);
+		readback.ReadPixels(new Rect(0, 0, 1, 1), 0, 0, false);
 		RenderTexture.active = null;
 		watch.Stop();
+		UnityEngine.Object.Destroy(readback);
         float durationSeconds = watch.ElapsedMilliseconds / 1000.0f;
         // The timer counts whole milliseconds, so a run under 1 ms would give a zero duration.
         // 1000 is returned instead of dividing by zero.
