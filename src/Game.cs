@@ -89,13 +89,14 @@ public class Game : TelrotroBase
 	void Awake()
 	{
 		base.Awake();
-		LoadingScreenActive = true;
 
 		if (Instance)
 		{
 			Destroy(gameObject);
 			return;
 		}
+
+		LoadingScreenActive = true;
 
 		JsonHelpers.Register();
 
@@ -138,6 +139,10 @@ public class Game : TelrotroBase
 	void OnDestroy()
 	{
 		GameSave.Write();
+		if (Instance != this)
+		{
+			return;
+		}
 		LoadingScreenActive = false;
 		LoadInProgress = false;
 		Instance = null;
