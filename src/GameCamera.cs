@@ -561,7 +561,8 @@ public class GameCamera : MonoBehaviour
             Bounds boundForTexture = TelrotroUtils.ComputeBoundsOfAABB(group.bounds, TextureCamera.worldToCameraMatrix);
             // Orthographic size is a half-height: take the y extent unless the x extent, converted
             // by aspect, is larger, e.g. ext (2,1) at aspect 1 gives 2.
-            float orthographicSize = boundForTexture.extents.y * TextureCamera.aspect > boundForTexture.extents.x ? boundForTexture.extents.y : boundForTexture.extents.x;
+            float textureAspect = (float)texture.width / texture.height;
+            float orthographicSize = boundForTexture.extents.y * textureAspect > boundForTexture.extents.x ? boundForTexture.extents.y : boundForTexture.extents.x / textureAspect;
             TextureCamera.orthographicSize = orthographicSize;
         }
 
@@ -579,12 +580,12 @@ public class GameCamera : MonoBehaviour
     }
 
     /// <summary>
-    /// Requires m_MainCameraLight to be set by an earlier BorrowLightFromMainCameraToTextureCamera
-    /// call, otherwise this throws.
+    /// Moves m_MainCameraLight only when an earlier BorrowLightFromMainCameraToTextureCamera
+    /// call has set it.
     /// </summary>
     public void RenderToTexture(RenderTexture texture, Camera camera, Shader customShader = null)
     {
-        if (null == m_MainCameraLight.transform.parent)
+        if (null != m_MainCameraLight && null == m_MainCameraLight.transform.parent)
         {
             m_MainCameraLight.transform.position = Vector3.zero;
             m_MainCameraLight.transform.forward = camera.transform.forward;
@@ -659,7 +660,7 @@ public class GameCamera : MonoBehaviour
         OcclusionCamera.transform.rotation = rot;
         OcclusionCamera.fieldOfView = fov;
 
-        RenderToTexture(texture, OcclusionCamera);
+        RenderToTexture(texture, OcclusionCamera, OcclusionReadbackShader);
 
         return true;
     }
