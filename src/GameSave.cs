@@ -36,12 +36,12 @@ public static class GameSave
   public static string LastOffer { get { if (m_LastOffer == null) m_LastOffer = LastOfferNotification; return m_LastOffer; } private set { m_LastOffer = value; } }
 
   /// <summary>
-  /// The stored version is not read here. The local value is always 1, so Migrate runs on every
-  /// first use of GameSave and stores VERSION again.
+  /// The stored version is read here, defaulting to 1, so Migrate runs only while the stored
+  /// version is older than VERSION and then stores VERSION.
   /// </summary>
   static GameSave()
   {
-    int version = 1;
+    int version = PlayerPrefs.GetInt("Version", 1);
 
     if (version < VERSION)
     {
@@ -413,6 +413,7 @@ public static class GameSave
 
     int lastSlot = bf.GetInt("last", 0);
     int oldCurrent = bf.GetInt("current", 0);
+    int deletedSlot = slot;
 
     bf.DeleteKey(ConstructModelSlotKey(slot));
     DeleteModelThumb(modelName, slot);
@@ -431,9 +432,8 @@ public static class GameSave
       }
       bf.DeleteKey(ConstructModelSlotKey(lastSlot));
 
-      // After the loop, slot equals lastSlot, so this compares oldCurrent to lastSlot and not to
-      // the deleted slot.
-      if (slot <= oldCurrent)
+      // This compares oldCurrent to the deleted slot, since slot equals lastSlot after the loop.
+      if (deletedSlot < oldCurrent || lastSlot <= oldCurrent)
         bf.SetInt("current", Mathf.Max(oldCurrent - 1, -1));
       // Max with -1 keeps "last" at -1 when the only save is deleted.
       bf.SetInt("last", Mathf.Max(lastSlot - 1, -1));

@@ -92,11 +92,18 @@ public class CoreTests
 		Assert.Equal(4, build);
 		Assert.Equal("first", GameSave.LoadModel("Hammer", 0, ref build));
 
-		// Deleting slot 0 moves slot 1 down and the current save with it.
+		// Deleting slot 0 moves the later slots down and the current save with them.
+		GameSave.SaveModel("Hammer", 2, "third", 5);
+		GameSave.SetCurrentModelSave("Hammer", 1);
+		GameSave.DeleteModel("Hammer", 0);
+		GameSave.GetModelSavesInfo("Hammer", out current, out count);
+		Assert.Equal((0, 2), (current, count));
+		Assert.Equal("second", GameSave.LoadModel("Hammer", ref build));
+		// Deleting the current save, not the last, leaves current on the next one.
 		GameSave.DeleteModel("Hammer", 0);
 		GameSave.GetModelSavesInfo("Hammer", out current, out count);
 		Assert.Equal((0, 1), (current, count));
-		Assert.Equal("second", GameSave.LoadModel("Hammer", ref build));
+		Assert.Equal("third", GameSave.LoadModel("Hammer", ref build));
 	}
 
 	[Fact]
