@@ -290,6 +290,7 @@ public class GameSettings
         {
             changed = true;
             m_GenericSettings = generic.Settings;
+            m_GenericVersion = generic.Version;
             currentGeneric.SetString(APP_VER, BuildInfo.Version.Version());
             currentGeneric.SetString(VERSION, generic.Version.ToString());
             currentGeneric.SetString(DATA, JsonMapper.ToJson(m_GenericSettings));
@@ -301,6 +302,7 @@ public class GameSettings
         {
             changed = true;
             m_GameplaySettings = gameplay.Settings;
+            m_GameplayVersion = gameplay.Version;
             currentGameplay.SetString(APP_VER, BuildInfo.Version.Version());
             currentGameplay.SetString(VERSION, gameplay.Version.ToString());
             currentGameplay.SetString(DATA, JsonMapper.ToJson(m_GameplaySettings));
@@ -311,6 +313,7 @@ public class GameSettings
         {
             changed = true;
             m_ShopSettings = shop.Settings;
+            m_ShopVersion = shop.Version;
             currentShop.SetString(APP_VER, BuildInfo.Version.Version());
             currentShop.SetString(VERSION, shop.Version.ToString());
             currentShop.SetString(DATA, JsonMapper.ToJson(m_ShopSettings));
@@ -321,6 +324,7 @@ public class GameSettings
         {
             changed = true;
             m_SocialSettings = social.Settings;
+            m_SocialVersion = social.Version;
             currentSocial.SetString(APP_VER, BuildInfo.Version.Version());
             currentSocial.SetString(VERSION, social.Version.ToString());
             currentSocial.SetString(DATA, JsonMapper.ToJson(m_SocialSettings));
