@@ -198,7 +198,7 @@ public class Group : GroupBase
     {
         if( destroyParts )
             for( int i = 0; i < parts.Count; i++ )
-                UnityEngine.Object.Destroy( parts[i] );
+                UnityEngine.Object.Destroy( parts[i].gameObject );
 
         // The part list is cleared before the base call destroys the group's GameObject, leaving
         // the hash at 0.
