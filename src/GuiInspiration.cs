@@ -97,6 +97,10 @@ public sealed class GuiInspiration : GuiBehaviour
 		{
 			Game.Instance.ModelPreChange -= OnModelPreChange;
 			Game.Instance.ModelPostChange -= OnModelPostChange;
+			if (Game.Instance.Model != null)
+			{
+				Game.Instance.Model.WorkGroupChanged -= OnWorkGroupChanged;
+			}
 		}
 
 		m_InspirationManager.InspirationDownloaded -= OnInspirationDownloaded;

@@ -245,6 +245,11 @@ public class GuiMenuWorkbench : GuiMenuCommon
             Game.Instance.ModelPreChange -= OnModelPreChange;
             Game.Instance.ShowWorkbench -= OnShowWorkbench;
             Game.Instance.ModelShowBox -= OnModelShowBox;
+            if (Game.Instance.Model != null)
+            {
+                Game.Instance.Model.ShowHint -= OnShowHint;
+                Game.Instance.Model.WorkGroupChanged -= OnWorkGroupChanged;
+            }
         }
 
         // Tap-point buttons are destroyed before coroutines are stopped, so a running
