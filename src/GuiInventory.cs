@@ -678,7 +678,8 @@ public class GuiInventory : MonoBehaviour, IGuiListDataProvider
         // The button is added but kept hidden (renderItem false) until the flying image lands, so
         // the item does not show twice.
         int buttonIndex = CreateButton(newGroup, -1, true, true, false);
-        m_Items[buttonIndex].renderItem = false;
+        InventoryButton button = m_Items[buttonIndex];
+        button.renderItem = false;
         GameCamera.Instance.RevertOrbitCameraAfterReset();
 
         // and scroll inventory so the item is visible
@@ -734,11 +735,11 @@ public class GuiInventory : MonoBehaviour, IGuiListDataProvider
 
             // Size and path target the button's live rect each frame, so the flight follows the
             // button if the list moves.
-            float wnew = Mathf.SmoothStep(wstart, m_Items[buttonIndex].TrueScreenRect.width, t);
+            float wnew = Mathf.SmoothStep(wstart, button.TrueScreenRect.width, t);
             newRect = m_AnimatedItemImage.GuiTransform.LocalPosition;
             newRect.width = wnew;
             newRect.height = wnew;
-            newRect.center = Bezier3(startPos, p1, p2, m_Items[buttonIndex].TrueScreenRect.center, t);
+            newRect.center = Bezier3(startPos, p1, p2, button.TrueScreenRect.center, t);
 
             m_AnimatedItemImage.GuiTransform.LocalPosition = newRect;
 
@@ -746,7 +747,7 @@ public class GuiInventory : MonoBehaviour, IGuiListDataProvider
         }
 
         // Snaps to the exact target, as the loop stops before t reaches 1.
-        m_AnimatedItemImage.GuiTransform.LocalPosition = m_Items[buttonIndex].TrueScreenRect;
+        m_AnimatedItemImage.GuiTransform.LocalPosition = button.TrueScreenRect;
 
         yield return waitOneFrame;
 
@@ -762,7 +763,7 @@ public class GuiInventory : MonoBehaviour, IGuiListDataProvider
         newMaterial.mainTexture = null;
         Destroy(newMaterial);
 
-        m_Items[buttonIndex].renderItem = true;
+        button.renderItem = true;
         m_Scroller.Selection = invalidIndex;
         m_Scroller.Invalidate();
 
