@@ -30,7 +30,8 @@ public sealed class GuiManualCheckAnim : MonoBehaviour
         if ( !object.Equals( Game.Instance, null ) && !object.Equals( Game.Instance.AssemblyManual, null ) ) {
             Game.Instance.AssemblyManual.waitTimeToChangeTex = 0.0f;
         } //if
-        this.m_HiddingAnim.Stop();
+        if (this.m_HiddingAnim != null)
+            this.m_HiddingAnim.Stop();
     }
 	public bool IsRunning() {
 		return (this.m_HiddingAnim==null) ? false : this.m_HiddingAnim.IsRunning;
@@ -168,7 +169,7 @@ public sealed class GuiManualCheckAnim : MonoBehaviour
             // The start scale follows the manual's current scale.
             this.m_HiddingAnim.StartFrom(startPos, moveFingerPos, m_HiddingAnim.InitialScale * shrinkScale);
         }
-        else
+        else if (this.m_HiddingAnim != null)
         {
             this.m_HiddingAnim.Stop();
         }
