@@ -110,9 +110,10 @@ public abstract class GuiMenuCommon : GuiMenu
 	
 	protected override void OnHidden()
 	{
-		// Stopping coroutines here leaves m_HightLightingActive true if a highlight run is cut
-		// short, which blocks later releases.
+		// Stopping coroutines here can cut a highlight run short, so m_HightLightingActive is
+		// cleared with it to let later releases start a new run.
 		StopAllCoroutines();
+		m_HightLightingActive = false;
 		base.OnHidden();
 	}
 	
