@@ -466,9 +466,8 @@ public abstract class GuiMenuProductBase : GuiMenu, IGuiListDataProvider
             List<ProductDlc> dlcs = ProductIndexLoader.Instance.productDlcs;
             for (int i = 0; i < dlcs.Count; ++i)
             {
-                // The shop flag is not passed here. IsNew(false) is used for both shop and
-                // collection.
-                if (dlcs[i].IsNew(false))
+                // The shop flag selects whether the shop or collection status is counted.
+                if (dlcs[i].IsNew(shop))
                 {
                     productTypeToNewCount[dlcs[i].ProductInfo.ProductType]++;
                 }
