@@ -22,6 +22,7 @@ public sealed class GuiMenuStickerShop : GuiMenu
 
     bool m_ControlsVisible = true;
     bool m_ColorsVisible = true;
+    bool m_CameraInputDisabled = false;
 
     Paint m_CurrentPaint= null;
 
@@ -199,6 +200,11 @@ public sealed class GuiMenuStickerShop : GuiMenu
     protected override void OnHidden ()
     {
         StopAllCoroutines ();
+        if (m_CameraInputDisabled == true)
+        {
+            m_CameraInputDisabled = false;
+            InputManager.Enabled = true;
+        }
         SetVisiblityOfControls (false, false);
         base.OnHidden ();
     }
@@ -689,12 +695,14 @@ public sealed class GuiMenuStickerShop : GuiMenu
         {
             InputManager.FlushInput();
             InputManager.Enabled = false;
+            m_CameraInputDisabled = true;
             yield return null;
 
         } while (blackboard.OrbitCamera.RotationChange || blackboard.OrbitCamera.ZoomChange || blackboard.OrbitCamera.PanChange);
 
-        // Input is enabled again only when the loop ends; if the coroutine is stopped first, for
-        // example by StopAllCoroutines when the menu is hidden, input stays disabled.
+        // Input is enabled again when the loop ends; if the coroutine is stopped first, for
+        // example by StopAllCoroutines when the menu is hidden, OnHidden enables it again.
+        m_CameraInputDisabled = false;
         InputManager.Enabled = true;
     }
 
