@@ -31,6 +31,7 @@ public sealed class GuiMenuTutorial : GuiMenu
 	private TutorialFingerManager m_TutorialFingerManager = null;
 	private TutorialHint m_TutorialHint = null;
 	private Tutorial.E_Progress m_PrevProgress;
+	private bool m_PrevProgressValid = true;
 
 	// auto next hint
 	private bool m_AutoHide;
@@ -189,6 +190,7 @@ public sealed class GuiMenuTutorial : GuiMenu
 		}
 
 		// reset stuff
+		m_PrevProgressValid = false;
 		m_AutoHide = false;
 		m_OnEndTimer = 0.0f;
 
@@ -355,7 +357,7 @@ public sealed class GuiMenuTutorial : GuiMenu
 
 		// The hint is rebuilt only when progress changed since the last shown hint, or while an
 		// auto-hide hint is pending; otherwise it would restart every frame.
-		if (m_PrevProgress == tutorial.progress && !m_AutoHide)
+		if (m_PrevProgressValid && m_PrevProgress == tutorial.progress && !m_AutoHide)
 		{
 			return;
 		}
@@ -454,6 +456,7 @@ public sealed class GuiMenuTutorial : GuiMenu
 				// Progress is remembered only once the finger gesture starts; if StartAnimation
 				// returns false, the same step is retried on the next frame.
 				m_PrevProgress = tutorial.progress;
+				m_PrevProgressValid = true;
 			}
 		}
 	}
