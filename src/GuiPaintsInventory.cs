@@ -361,12 +361,12 @@ public class GuiPaintsInventory : MonoBehaviour, IGuiListDataProvider
     /// </summary>
     public void SetSelectedPaint(ItemPaint item, bool saveSelection = true)
     {
+        m_Scroller.Selection = m_FilteredItems.IndexOf(item);
         if (PaintShop.Instance.selectedPaint == item)
         {
             return;
         }
 
-        m_Scroller.Selection = m_FilteredItems.IndexOf(item);
         PaintShop.Instance.selectedPaint = item;
         if (Game.Instance.PaintChanged != null)
         {
