@@ -47,6 +47,8 @@ public class GuiPhotoBackgroudsRenderer : GuiListItemRenderer
         
         m_Image = GetChild<GuiImage>(false);
         m_ItemGroup = GetChild<GuiGroup>("Item", false);
+        m_LabelTop = GetChild<GuiText>("LabelTop", false);
+        m_LabelBottom = GetChild<GuiText>("LabelBottom", false);
         m_Inventory = Parent.GetComponent<GuiPhotoBackgroudsInventory>();
 
         m_OriginalLocalRect = m_ItemGroup.GuiTransform.LocalPosition;
