@@ -38,9 +38,9 @@ public sealed class GuiProductBundleRenderer : GuiProductModelRenderer
             ProductInfo theArtInfo = theLoader.GetRawItem(data.m_Arts[0].index, data.m_Arts[0].type);
             if (theArtInfo != null) {
                 if (theLoader.IsPurchased(theArtInfo)) {
-                    m_OwnedGroup.IsVisible = false;
+                    m_OwnedGroup.IsVisible = true;
                 } else if (theLoader.IsFree(theArtInfo)) {
-                    m_FreeGroup.IsVisible = false;
+                    m_FreeGroup.IsVisible = true;
                 }
             }
         }
