@@ -127,6 +127,7 @@ public abstract class GuiProductItemBase : MonoBehaviour, IGuiListDataProvider
         if (m_DataProvider != null)
         {
             m_DataProvider.Dispose();
+            m_DataProvider = null;
         }
 
         m_Scroller.DataProvider = null;
