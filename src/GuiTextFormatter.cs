@@ -86,6 +86,7 @@ public sealed class GuiTextFormatter : MonoBehaviour
     {
         // ExecuteInEditMode means this also runs in the editor.
         TextDatabase.LanguageChanged += OnLanguageChanged;
+        OnLanguageChanged();
         GuiText guiText = GetComponent<GuiText>();
 
         // Installs this component as the text's formatter while it is enabled.
