@@ -157,7 +157,10 @@ public class GuiTextInput : GuiButton
 			m_TouchscreenKeyboard = null;
 		}
 
-		m_ActiveTextInput = null;
+		if (m_ActiveTextInput == this)
+		{
+			m_ActiveTextInput = null;
+		}
 
 		base.OnHidden();
 	}
@@ -355,6 +358,7 @@ public class GuiTextInput : GuiButton
 		TouchScreenKeyboard iosKeyboard = TouchScreenKeyboard.Open(m_Text, keyType, false, false, m_InputType == E_GuiTextInputType.Password, false, m_PlaceholderID != 0 ? TextDatabase.Localize[m_PlaceholderID] : string.Empty);
 
 		// Started by name so HideOnScreenKeyboard can stop it with StopCoroutine by name.
+		this.StopCoroutine("ProcessOnscreenKeyboardInput");
 		this.StartCoroutine("ProcessOnscreenKeyboardInput", iosKeyboard);
 	}
 	
