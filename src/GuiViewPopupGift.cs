@@ -186,7 +186,7 @@ public sealed class GuiViewPopupGift : GuiView
 			return;
 		}
 		
-		ProductInfo item = SingletonMonoBehaviourPersistent<ProductIndexLoader>.Instance.GetRawItem(m_BoxArt.index, m_BoxArt.type);
+		ProductInfo item = SingletonMonoBehaviourPersistent<ProductIndexLoader>.Instance.GetRawItem(index, type);
 		if(item == null)
 		{
 			return;

@@ -238,7 +238,7 @@ public sealed class GuiViewPopupOffer : GuiView
 	{
 		if (m_BoxArt == null || SingletonMonoBehaviourPersistent<ProductIndexLoader>.Instance == null) return;
 
-		ProductInfo pInfo = SingletonMonoBehaviourPersistent<ProductIndexLoader>.Instance.GetRawItem(m_BoxArt.index, m_BoxArt.type);
+		ProductInfo pInfo = SingletonMonoBehaviourPersistent<ProductIndexLoader>.Instance.GetRawItem(index, type);
 
 		// The loaded event fires for any box art, so it is ignored unless the loaded item's
 		// package name matches this popup's product.
