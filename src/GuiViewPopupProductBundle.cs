@@ -245,10 +245,12 @@ public sealed class GuiViewPopupProductBundle : GuiViewPopupProductBase<GuiProdu
 				m_ModelsValueLabel.IsVisible = true;
 				m_SaveValueLabel.IsVisible = true;
 			}
-			// m is never changed above, so it stays 0; the "#.##" format prints 0 as an empty
-			// string, leaving the prefix text and a space.
-			m_ModelsValueLabel.Text = TextDatabase.Localize[4004] + " " + (m >= 0f ? m.ToString("#.##") : string.Empty);
-			m_SaveValueLabel.Text = string.Empty;
+			// m is never changed above, so it stays 0 and the localized texts set above are kept.
+			if (m > 0f)
+			{
+				m_ModelsValueLabel.Text = TextDatabase.Localize[4004] + " " + (m >= 0f ? m.ToString("#.##") : string.Empty);
+				m_SaveValueLabel.Text = string.Empty;
+			}
 		}
 	}
 	
