@@ -61,7 +61,11 @@ public abstract class GuiWidgetBase : MonoBehaviour
     public virtual bool OnRelease(InputState state)
     {
         if (!enabled)
+        {
+            if (state.Press0_State == E_PressState.Up)
+                m_Press0_Pressed = false;
             return false;
+        }
 
         if (m_Press0_Pressed && state.Press0_State == E_PressState.Up)
         {
