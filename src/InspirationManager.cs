@@ -74,6 +74,7 @@ internal sealed class InspirationManager
     {
         m_PackageName = packageName;
         m_CacheDir = GetCachePath(true);
+        m_ModelInfo = null;
         // The tutorial model is looked up first; the product index is used only once it has fully
         // loaded.
         if (PersistentInfo.Instance.tutorialModelInfo.PackageName == packageName)
