@@ -224,7 +224,7 @@ public sealed class Hub : TelrotroBase
         yield return UpdateLoadingScreen( 0.5f, endOfFrame );
 
 
-        if (Jukebox.enabled && !Jukebox.isPlaying)
+        if (Jukebox.enabled && !Jukebox.isPlaying && Options.Instance.EnableMusic)
         {
             Jukebox.Play( true );
         }

@@ -96,7 +96,10 @@ public class Jukebox : MonoBehaviour
             return;
         }
 
-        Play();
+        if (Options.Instance.EnableMusic)
+        {
+            Play();
+        }
     }
 
     private void OnDisable()
