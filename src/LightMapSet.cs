@@ -81,12 +81,14 @@ public class LightMapSet : MonoBehaviour
 
     void OnEnable()
     {
+        if (Model == null) return;
         Model.WorkGroupChanged += OnWorkGroupChanged;
         Model.CrossSectionChanged += OnCrossSectionChanged;
     }
 
     void OnDisable()
     {
+        if (Model == null) return;
         Model.WorkGroupChanged -= OnWorkGroupChanged;
         Model.CrossSectionChanged -= OnCrossSectionChanged;
     }
