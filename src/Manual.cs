@@ -200,13 +200,16 @@ public class Manual : MonoBehaviour
       Game.Instance.AssemblyManual = this;
     }
 
-    // Runs even when Game.Instance is null and throws then; the check above only guards the
+    // Screen events are hooked only when a game instance exists; the check above only guards the
     // registration.
-    Game.Instance.ShowPhotoStudio += OnShowPhotoStudio;
-    Game.Instance.ShowPaintShop += OnShowPaintShop;
-    Game.Instance.ShowStickerShop += OnShowStickerShop;
-    Game.Instance.ShowWorkbench += OnShowWorkbench;
-    Game.Instance.ShowGameMode += OnShowGameMode;
+    if (null != Game.Instance)
+    {
+      Game.Instance.ShowPhotoStudio += OnShowPhotoStudio;
+      Game.Instance.ShowPaintShop += OnShowPaintShop;
+      Game.Instance.ShowStickerShop += OnShowStickerShop;
+      Game.Instance.ShowWorkbench += OnShowWorkbench;
+      Game.Instance.ShowGameMode += OnShowGameMode;
+    }
   }
 
   void Start()
