@@ -134,10 +134,10 @@ public class MeshCombiner : MonoBehaviour
                 v.AddRange(vertices1);
                 n.AddRange(normals1);
                 bw.AddRange(boneWeights1);
-                c.AddRange(colors1);
-                t.AddRange(tangents1);
-                u.AddRange(uvs2);
-                u1.AddRange(uvs3);
+                AppendAttribute(c, colors1, vertexBase, vertices1.Length, new Color32(255, 255, 255, 255));
+                AppendAttribute(t, tangents1, vertexBase, vertices1.Length, new Vector4(1, 0, 0, 1));
+                AppendAttribute(u, uvs2, vertexBase, vertices1.Length, Vector2.zero);
+                AppendAttribute(u1, uvs3, vertexBase, vertices1.Length, Vector2.zero);
 
                 foreach (int i1 in indices1) 
                 {
@@ -156,6 +156,33 @@ public class MeshCombiner : MonoBehaviour
         // and the count is then cut to one submesh.
         mesh.SetIndices(i.ToArray(), MeshTopology.Triangles, 0);
         mesh.subMeshCount = 1;
+    }
+
+    /// <summary>
+    /// Appends an optional per-vertex attribute, filling missing ranges so the list stays aligned
+    /// with the vertex list. Nothing is added while neither side has the attribute.
+    /// </summary>
+    private static void AppendAttribute<T>(List<T> list, T[] src, int baseCount, int count, T fill)
+    {
+        if (src.Length == 0 && list.Count == 0)
+        {
+            return;
+        }
+        while (list.Count < baseCount)
+        {
+            list.Add(fill);
+        }
+        if (src.Length == count)
+        {
+            list.AddRange(src);
+        }
+        else
+        {
+            for (int k = 0; k < count; ++k)
+            {
+                list.Add(fill);
+            }
+        }
     }
 
     /// <summary>
