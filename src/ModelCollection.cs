@@ -38,7 +38,10 @@ public class ModelCollection : MonoBehaviour
 
     private void OnDestroy()
     {
-        Instance = null;
+        if (Instance == this)
+        {
+            Instance = null;
+        }
     }
 
     public void Show(bool show)

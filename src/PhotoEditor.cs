@@ -166,7 +166,9 @@ public class PhotoEditor : MonoBehaviour {
 	}
 
 	void OnDestroy() {
-		Instance = null;
+		if (Instance == this) {
+			Instance = null;
+		}
 		selectedPhotoEffect = null;
 		photoEffectManager = null;
 		selectedPhotoBorder = null;
