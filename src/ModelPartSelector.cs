@@ -817,6 +817,7 @@ public class ModelPartSelector : MonoBehaviour
 			for(int i = 0, imax = m_DetectionModel.m_SharedPartInfo.Count; i<imax; i++)
 			{
 				SharedPartInfo sharedInfo = m_DetectionModel.m_SharedPartInfo[i];
+				if(null==sharedInfo.m_Renderer)continue;
 				sharedInfo.m_Renderer.enabled = false;
 			}
 			m_IsModelVisible = false;
@@ -845,6 +846,7 @@ public class ModelPartSelector : MonoBehaviour
 			else
 			{
 				lastColorBase = DetectionModel.MAX_COLOR_BASE;
+				lastColorPart = null;
 				ColorPartInfo colorPart = m_DetectionModel.m_AdditionalColorPartInfo.Find(delegate(ColorPartInfo cpi)
 				{
 					return cpi.m_ColorBase == pickedColorBase;
