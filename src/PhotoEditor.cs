@@ -338,7 +338,7 @@ public class PhotoEditor : MonoBehaviour {
 	public void UpdateFilterAndBorderOnItem(ItemPhoto item) {
 		// A non-selected item sharing the selected photo's render texture drops it so it gets its
 		// own slot.
-		if (item != selectedItemPhoto && item.textureRender == selectedItemPhoto.textureRender) {
+		if (item != selectedItemPhoto && selectedItemPhoto != null && item.textureRender == selectedItemPhoto.textureRender) {
 			item.textureRender = null;
 		}
 		LoadFullTextureOnItem( item );
