@@ -7,7 +7,7 @@ using UnityEngine;
 public class PhotoEffectProcedureCustomFilter : PhotoEffectProcedureBase
 {
 	public Vector3 m_Line0 = new Vector3(-1f, -1f, -1f);
-	public Vector3 m_Line1 = new Vector3(-1f, 5f, -1f);
+	public Vector3 m_Line1 = new Vector3(-1f, 9f, -1f);
 	public Vector3 m_Line2 = new Vector3(-1f, -1f, -1f);
 
 	private Material m_Material;
