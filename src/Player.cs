@@ -93,6 +93,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
 	***********************************/
     HashSet<string> SoundLocks = new HashSet<string>();
     Funds m_Funds = new Funds();
+    bool m_Fading;
 
     /***********************************
 	* Methods
@@ -170,9 +171,9 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
 
     private void UpdateLoopSoundVolume()
     {
-        // While a clip plays, its volume follows the sound option each frame, so option changes
-        // reach looped clips.
-        if (!Audio.isPlaying)
+        // While a clip plays and no fade is running, its volume follows the sound option each
+        // frame, so option changes reach looped clips.
+        if (!Audio.isPlaying || m_Fading)
             return;
 
         Audio.volume = Options.Instance.VolumeSound;
@@ -282,6 +283,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
         yield return new WaitForEndOfFrame();
 
         float step = 1.0f / fadeOutTime;
+        m_Fading = true;
 
         while (Audio.volume > 0)
         {
@@ -291,6 +293,7 @@ public class Player : MonoBehaviour, IInputManagerDisabledConditionProvider
 
         // Volume is left at 0, and the next PlaySound restores it from Options.
         Audio.Stop();
+        m_Fading = false;
     }
 
     bool IInputManagerDisabledConditionProvider.InputDisabledCondition { get { return false; } }
