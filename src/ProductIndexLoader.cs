@@ -194,7 +194,7 @@ public sealed class ProductIndexLoader : SingletonMonoBehaviourPersistent<Produc
 								!TelrotroUtils.IsTutorialModel(item)
 							&&	!TelrotroUtils.IsBuiltInProduct(item)
 							&&	item.Visible
-							&& (IsFree(item) ? (!IsInCache(item)) : true)
+							&& (IsFree(item) ? (!IsInCache(m_ProductDlcs.Find(p => p.ProductInfo.ProductId == item.ProductId))) : true)
 						)
 					);
 			}
@@ -361,8 +361,8 @@ public sealed class ProductIndexLoader : SingletonMonoBehaviourPersistent<Produc
 	}
 
 	/// <summary>
-	/// Returns true if any bundle lists an item that exists in the raw lists; the item passed in is
-	/// only checked for null and type and is not compared.
+	/// Returns true if any bundle lists the item passed in and that item exists in the raw lists;
+	/// a bundle itself is never part of a bundle.
 	/// </summary>
 	public bool IsPartOfBundle(ProductInfo inf)
 	{
@@ -381,7 +381,7 @@ public sealed class ProductIndexLoader : SingletonMonoBehaviourPersistent<Produc
 			{
 				var items = GetRawItems(binf.BargainItemInfo[j].ItemType);
 				ProductInfo pinf = Array.Find(items, item => { return (	item.PackageName == binf.BargainItemInfo[j].PackageName); });
-				if(pinf != null)
+				if(pinf != null && pinf.ProductType == inf.ProductType && pinf.PackageName == inf.PackageName)
 				{
 					isPart = true;
 					break;

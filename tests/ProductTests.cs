@@ -49,6 +49,8 @@ public class ProductTests
 			// the shop: visible downloadable kits not owned yet (this build counts paid products as owned)
 			pil.FilterItems(ProductIndexLoader.CategoryAll, E_ProductType.Model);
 			Assert.Equal(new[] { "AlternateRotation" }, Names(pil.GetFilteredItems(E_ProductType.Model)));
+			// its categories name the free kit's while the kit is not downloaded
+			Assert.Contains("Mechanisms", pil.GetAvailableItemsCategories(E_ProductType.Model));
 			// the collection: owned kits with the tutorial kit, and the free one
 			pil.FilterItems(ProductIndexLoader.CategoryAll, E_ProductType.Model, onlyPurchased: true);
 			Assert.Equal(new[] { "AlternateRotation", "DodgeViper_prefab", "Hammer" }, Names(pil.GetFilteredItems(E_ProductType.Model)));
