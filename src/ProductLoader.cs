@@ -17,7 +17,7 @@ public class ProductLoader : MonoBehaviour {
 		get {
 			if (m_Products == null) return(false);
 			for (int i = 0; i < m_Products.Count; i++) {
-				if (m_Products[i].dlcPackage.isLoadInProgress) return(true);
+				if (m_Products[i].dlcPackage != null && m_Products[i].dlcPackage.isLoadInProgress) return(true);
 			}
 			return(false);
 		}
