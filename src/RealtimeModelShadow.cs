@@ -162,7 +162,7 @@ public class RealtimeModelShadow : MonoBehaviour
         if (0 < m_ProcessShadow || m_RealTimeRender)
         {
             // Collapses many refresh requests into one render.
-            m_ProcessShadow = Mathf.Min(m_ProcessShadow, 1);
+            m_ProcessShadow = m_RealTimeRender ? 1 : Mathf.Min(m_ProcessShadow, 1);
 
             // When the work group goes from empty to non-empty, render twice this frame instead of
             // once.
@@ -275,7 +275,7 @@ public class RealtimeModelShadow : MonoBehaviour
                     // texture.
                     m_MixProjectionCamera.clearFlags = CameraClearFlags.SolidColor;
                     m_MixProjectionCamera.Render();
-                    m_MixProjectionCamera.clearFlags = CameraClearFlags.Skybox;
+                    m_MixProjectionCamera.clearFlags = CameraClearFlags.Nothing;
 
                     Game.Instance.ModelPartSelector.PrepareTelrotroModelCurrentVisibility(null);
 

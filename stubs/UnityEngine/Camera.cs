@@ -15,7 +15,8 @@ namespace UnityEngine
 	public enum CameraClearFlags
 	{
 		Skybox = 1,
-		SolidColor = 2
+		SolidColor = 2,
+		Nothing = 4
 	}
 
 	public sealed class Camera : Behaviour
