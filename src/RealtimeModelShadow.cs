@@ -124,6 +124,11 @@ public class RealtimeModelShadow : MonoBehaviour
 
     void OnDestroy()
     {
+        if (null != m_Model)
+        {
+            m_Model.WorkGroupReturn -= OnWorkGroupReturn;
+            m_Model.WorkGroupChanged -= OnWorkGroupChanged;
+        }
         if (null != Game.Instance)
         {
             Game.Instance.ModelPreChange -= OnModelPreChange;

@@ -62,6 +62,12 @@ public class ShadowCaster : MonoBehaviour
                  break;
         }
     }
+
+    void OnDestroy()
+    {
+        if ( Game.Instance && Game.Instance.Model )
+            Game.Instance.Model.WorkGroupChanged -= WorkGroupChanged;
+    }
     
     // Update is called once per frame
     void Update()
