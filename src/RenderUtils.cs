@@ -40,10 +40,10 @@ public class RenderUtils {
 	/// If <paramref name="filePath"/> is null, saves to Application.persistentDataPath
 	/// </summary>
 	public static void SavePng(RenderTexture rt, string filePath){
-		// With a null path the bytes are written to the persistentDataPath directory itself, not
-		// to a file inside it.
+		// With a null path the bytes are written to a time-stamped PNG file inside the
+		// persistentDataPath directory.
 		if(filePath==null){
-			filePath = Application.persistentDataPath;
+			filePath = Path.Combine(Application.persistentDataPath, DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".png");
 		}
 		byte[] bytes = RenderTextureToPngImage(rt);
 		File.WriteAllBytes(filePath, bytes);
