@@ -6,6 +6,7 @@ using System.Collections.Generic;
 public class SoundSource : MonoBehaviour {
 	private AudioSource Audio;
 	private HashSet<string> SoundLocks = new HashSet<string>();
+	private List<Coroutine> VolumeRoutines = new List<Coroutine>();
 	
 	private void Awake() {
 		Audio = GetComponent<AudioSource>();
@@ -66,9 +67,11 @@ public class SoundSource : MonoBehaviour {
 		if( clip == null ) {
 			return 0;
 		}
-		// This stops fades, volume changes and pending one-shot lock timers alike; a lock whose
-		// timer is stopped stays in place.
-		StopAllCoroutines();//Stop a fade in progress
+		// This stops fades and volume changes; pending one-shot lock timers keep running.
+		foreach( Coroutine routine in VolumeRoutines ) {
+			if( routine != null ) StopCoroutine( routine );//Stop a fade in progress
+		}
+		VolumeRoutines.Clear();
 
 		Audio.clip = clip;
 		// Restoring the volume undoes any fade that was left half-done.
@@ -159,7 +162,7 @@ public class SoundSource : MonoBehaviour {
 		if(!this.enabled || !gameObject.activeInHierarchy) {
 			return;
 		}
-		StartCoroutine( _FadeOutSound( fadeOutTime ) );
+		VolumeRoutines.Add( StartCoroutine( _FadeOutSound( fadeOutTime ) ) );
 	}
 	IEnumerator _FadeOutSound( float fadeOutTime ) {
 		if( fadeOutTime > 0 ) {
@@ -194,7 +197,7 @@ public class SoundSource : MonoBehaviour {
 		if(!this.enabled || !gameObject.activeInHierarchy) {
 			return;
 		}
-		StartCoroutine( _SetVolume( targetVolume, changeTime ) );
+		VolumeRoutines.Add( StartCoroutine( _SetVolume( targetVolume, changeTime ) ) );
 	}
 	IEnumerator _SetVolume( float targetVolume, float changeTime ) {
 		if( changeTime > 0 ) {

@@ -43,6 +43,10 @@ namespace UnityEngine {
 			Coroutine.Stop(this, routine, null);
 		}
 
+		public void StopCoroutine(Coroutine routine) {
+			Coroutine.Stop(this, routine.m_Routine, null);
+		}
+
 		public void StopCoroutine(string methodName) {
 			Coroutine.Stop(this, null, methodName);
 		}
