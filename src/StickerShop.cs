@@ -95,6 +95,9 @@ public sealed class StickerShop : MonoBehaviour
 
 	void OnDestroy()
 	{
+		if (m_Instance != this)
+			return;
+
 		Coroutines.Stop(this);
 
 		// Releases workbench textures and decals before the instance is cleared.
@@ -551,7 +554,7 @@ public sealed class StickerShop : MonoBehaviour
 				{
 					StickerName = sticker.name,
 					Sticker = sticker,
-					PaintName = paint.name,
+					PaintName = (paint != null ? paint.name : string.Empty),
 					Paint = paint,
 					Temporary = true
 				};
@@ -978,10 +981,10 @@ public sealed class StickerShop : MonoBehaviour
 
 				if (entry.Twins == true && m_Model.AxisOfSymmetry != E_AxisOfSymmetry.NoAxis)
 				{
-					trans = Matrix.ReflectMatrix(trans, centerPosition, normalAxis);
+					var twinTrans = Matrix.ReflectMatrix(trans, centerPosition, normalAxis);
 
-					mat.SetMatrix("_EditDecalTM2", PROJECTION_SCALE_OFFSET_TM * proj * trans.inverse);
-					mat.SetMatrix("_EditDecalAdjTM2", (proj * trans.inverse).inverse.transpose);
+					mat.SetMatrix("_EditDecalTM2", PROJECTION_SCALE_OFFSET_TM * proj * twinTrans.inverse);
+					mat.SetMatrix("_EditDecalAdjTM2", (proj * twinTrans.inverse).inverse.transpose);
 					mat.SetColor("_EditDecalColor2", entryColor);
 				}
 				else
