@@ -400,11 +400,18 @@ public class TapPart : MonoBehaviour
         // The visible entry is dropped so it is not offered again, and later visible indices shift
         // down by one.
         visibleTapPointsIndex.RemoveAt ( visibleIndex );
+        for ( int i = 0; i < visibleTapPointsIndex.Count; i++ )
+        {
+            if ( visibleTapPointsIndex[i].index > index )
+                visibleTapPointsIndex[i] = new VisibleTapPoint ( visibleTapPointsIndex[i].index - 1, visibleTapPointsIndex[i].pointA );
+        }
         return result;
     }
 
     public bool Place ( TapPoint tapPoint, bool playSound = true )
     {
+        if ( !availableTapPoints.Contains ( tapPoint ) )
+            return false;
         // Each placement makes a new copy of the hidden template mesh at TapPointA, and the copy
         // is shown.
         MeshRenderer renderer = Instantiate(Mesh, tapPoint.TapPointA.position, tapPoint.TapPointA.rotation) as MeshRenderer;
