@@ -128,7 +128,7 @@ public sealed class TextDatabaseTelrotroDataProvider : TextDatabaseCloudDataProv
                 var defaultTA = del(inPlatform, GameLanguage.English);
                 // Records replace earlier ones only if the asset name ends in a platform-specific
                 // postfix that differs from the default one.
-                bool recordOnly = (platformPostfix == defaultPostfix) || !defaultTA.name.FastEndsWith(platformPostfix);
+                bool recordOnly = (platformPostfix == defaultPostfix) || defaultTA == null || !defaultTA.name.FastEndsWith(platformPostfix);
                 if (TextDatabaseUtility.ProcessTextAsset(
                     defaultTA, inList, recordOnly) == false)
                 {
@@ -146,7 +146,7 @@ public sealed class TextDatabaseTelrotroDataProvider : TextDatabaseCloudDataProv
                 bool recordOnly;
                 if (!preloadDefaultLanguage)
                 {
-                    recordOnly = (platformLanguagePostfix == languagePostfix) || !ta.name.FastEndsWith(platformLanguagePostfix);
+                    recordOnly = (platformLanguagePostfix == languagePostfix) || ta == null || !ta.name.FastEndsWith(platformLanguagePostfix);
                 }
                 else
                 {
@@ -160,7 +160,7 @@ public sealed class TextDatabaseTelrotroDataProvider : TextDatabaseCloudDataProv
                     if (!preloadDefaultLanguage)
                     {
                         ta = del(inPlatform, GameLanguage.English);
-                        recordOnly = (platformPostfix == defaultPostfix) || !ta.name.FastEndsWith(platformPostfix);
+                        recordOnly = (platformPostfix == defaultPostfix) || ta == null || !ta.name.FastEndsWith(platformPostfix);
                         bool result = TextDatabaseUtility.ProcessTextAsset(
                             ta, inList, true);
                     }
