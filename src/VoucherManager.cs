@@ -347,7 +347,10 @@ public sealed class VoucherManager : SingletonMonoBehaviourPersistent<VoucherMan
             // Without a loaded product index no gift is chosen; the stars stay and are saved
             // below.
             if (!ProductIndexLoader.Instance.isFullyLoaded)
+            {
+                GameSave.AchievedStars = AchievedStars;
                 return;
+            }
 
             System.Collections.Generic.List<ProductInfo> productVouchers = ProductIndexLoader.Instance.productInfo.FindAll((item) =>
             {
