@@ -432,7 +432,8 @@ public static class GameSave
       }
       bf.DeleteKey(ConstructModelSlotKey(lastSlot));
 
-      // This compares oldCurrent to the deleted slot, since slot equals lastSlot after the loop.
+      // Current moves down with the slots after the deleted one, and off a deleted last slot; slot
+      // equals lastSlot after the loop, so the deleted slot is kept in deletedSlot.
       if (deletedSlot < oldCurrent || lastSlot <= oldCurrent)
         bf.SetInt("current", Mathf.Max(oldCurrent - 1, -1));
       // Max with -1 keeps "last" at -1 when the only save is deleted.
