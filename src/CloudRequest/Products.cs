@@ -25,7 +25,7 @@ namespace CloudRequest
                 method = Send.Method.Post,
                 storeId = storeId,
                 transactionsIds = transactionsIds,
-                deversionId = deviceId
+                deviceId = deviceId
             };
         }
 

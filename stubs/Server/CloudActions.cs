@@ -149,7 +149,7 @@ namespace Server
 		{
 			JsonArray ids = request["transactionsIds"] as JsonArray;
 			JsonObject store = Store(request);
-			if (store == null || ids == null || Text(request, "deversionId") == null || ids.Any(id => !(id is JsonValue) || id.GetValueKind() != JsonValueKind.String))
+			if (store == null || ids == null || Text(request, "deviceId") == null || ids.Any(id => !(id is JsonValue) || id.GetValueKind() != JsonValueKind.String))
 			{
 				return Result(BAD_REQUEST, null);
 			}
