@@ -143,9 +143,9 @@ public class GuiProductModelRenderer : GuiListItemRenderer
         if (img.Material != this.data.m_Materials[0])
         {
             img.Material = this.data.m_Materials[0];
-            img.IsVisible = true;
-            m_BoxArtLoad.IsVisible = false;
         }
+        img.IsVisible = true;
+        m_BoxArtLoad.IsVisible = false;
     }
     #endregion //METHODS
 }
