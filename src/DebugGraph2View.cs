@@ -73,9 +73,9 @@ public class DebugGraph2View
 
         // Background
         backgroundMaterial.SetPass(0);
-        GL.Color(BackgroundColor);
 
         GL.Begin(GL.QUADS);
+        GL.Color(BackgroundColor);
         // Under LoadOrtho these corners cover the whole viewport.
         GL.Vertex3(0, 1, -1);
         GL.Vertex3(1, 1, -1);
